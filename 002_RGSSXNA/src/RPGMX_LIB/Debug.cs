@@ -1,0 +1,12 @@
+namespace RPGMX_LIB
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    internal class Debug
+    {
+        public Debug()
+        {
+        }
+    }
+}
