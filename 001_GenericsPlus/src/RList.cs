@@ -377,7 +377,7 @@ namespace GenericsPlus
         /// </summary>
         public void binary_write(BinaryWriter bw)
         {
-            bw.WriteValueArray(this.ToArray());
+            bw.WriteValueArray<T>(this.ToArray());
         }
 
 

@@ -17,6 +17,7 @@ namespace GenericsPlus
         /// Needs every object in the graph to be serializable by BinaryFormatter, or Serialize
         /// throws.
         /// </summary>
+#pragma warning disable SYSLIB0011 // BinaryFormatter: kept as written, nothing calls it
         public virtual RubyObject deep_clone()
         {
             using (MemoryStream memstream = new MemoryStream())
