@@ -11,7 +11,7 @@ using System.Threading;
 namespace GenericsPlus
 {
     /// <summary>
-    /// Runs an action on a pool thread and hands control back and forth with one pair of events per
+    /// Runs an action on its own thread and hands control back and forth with one pair of events per
     /// thread. Only one side runs at a time.
     /// </summary>
     public class Fiber
@@ -22,13 +22,15 @@ namespace GenericsPlus
         /// </summary>
         public Fiber(Action action, string name)
         {
-            ThreadPool.QueueUserWorkItem(start_task, action);
+            // A thread of its own: a pool thread held for the fiber's whole life starves the pool,
+            // so each new fiber waited for the pool to grow.
+            new Thread(start_task) { IsBackground = true, Name = name }.Start(action);
             // wait until we move to the new thread
             start_event.WaitOne();
         }
 
         /// <summary>
-        /// Keyed by thread, so a reused pool thread reuses its existing event pair. yield() and
+        /// Keyed by thread. yield() and
         /// terminate() find their pair through Thread.CurrentThread.
         /// </summary>
         private static Dictionary<Thread, AutoResetEvent> master_event_dic = new Dictionary<Thread, AutoResetEvent>();
@@ -56,15 +58,22 @@ namespace GenericsPlus
             start_event.Set();
             // wait until the user code ask us to go to 
             // the yield() call
-            slave_event_dic[Thread.CurrentThread].WaitOne();
-            (action as Action)();
+            try
+            {
+                slave_event_dic[Thread.CurrentThread].WaitOne();
+                (action as Action)();
+            }
+            catch (ThreadInterruptedException) { } // abort() ends the fiber at its next wait
             // Signals the master one last time, so the resume() waiting on the final step returns.
             terminate();
         }
         private static void terminate()
         {
-            // switch back to master
-            master_event_dic[Thread.CurrentThread].Set();
+            // The thread ends here, so its pair leaves the dictionaries; then switch back to master
+            var master = master_event_dic[Thread.CurrentThread];
+            master_event_dic.Remove(Thread.CurrentThread);
+            slave_event_dic.Remove(Thread.CurrentThread);
+            master.Set();
         }
         /// <summary>
         /// Must be called from inside the fiber's action. It blocks that thread until the next
@@ -112,7 +121,8 @@ namespace GenericsPlus
             get { return t.ThreadState; }
         }
         /// <summary>
-        /// Wakes the fiber, gives it 1 ms, then aborts the thread if it is still alive.
+        /// Wakes the fiber, gives it 1 ms, then interrupts the thread if it is still alive, which
+        /// ends its action at its next wait (yield).
         /// </summary>
         public void abort()
         {
@@ -122,7 +132,7 @@ namespace GenericsPlus
                 slave_event.Set();
 
             Thread.Sleep(1);
-            if (t.IsAlive) t.Abort();
+            if (t.IsAlive) t.Interrupt();
         }
     }
 }

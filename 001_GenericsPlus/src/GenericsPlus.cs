@@ -28,16 +28,17 @@ public static class ArrayExtensions
 }
 
 // modding related classes
-[AttributeUsage( AttributeTargets.Method | AttributeTargets.Property)] public class Alias : System.Attribute
+[AttributeUsage( AttributeTargets.Method | AttributeTargets.Property)] public class AliasAttribute : System.Attribute
 {
 	string original_method_name;
 	string new_method_name;
-	public Alias(string new_method_name, string original_method_name) {
+	public AliasAttribute(string new_method_name) : this(new_method_name, null) { }
+	public AliasAttribute(string new_method_name, string original_method_name) {
 		this.original_method_name = original_method_name;
 		this.new_method_name      = new_method_name;
 	}
 }
-[AttributeUsage( AttributeTargets.Method | AttributeTargets.Property)] public class Overwrite : System.Attribute { }
+[AttributeUsage( AttributeTargets.Method | AttributeTargets.Property)] public class OverwriteAttribute : System.Attribute { }
 [AttributeUsage( AttributeTargets.Method | AttributeTargets.Property)] public class Require : System.Attribute
 {
 	string file_name;
@@ -268,6 +269,13 @@ public static class IOExtensions
 		} else {
 			element = default(T);
 		}
+	}
+	
+	public static T Read<T>(this BinaryReader br) where T: IBinarizable
+	{
+		T element = default(T);
+		br.Read(ref element);
+		return element;
 	}
 	
 	public static void Write<T>(this BinaryWriter bw, List<T> list)

@@ -361,7 +361,7 @@ namespace GenericsPlus
             if (Count > 0)
             {
                 var b = this[Count - 1];
-                Remove(b);
+                RemoveAt(Count - 1);
                 return b;
             }
             return default(T);
@@ -396,7 +396,7 @@ namespace GenericsPlus
 
         public bool empty_qm()
         {
-            return Count > 0;
+            return Count == 0;
         }
 
         public int size { get { return Count; } }
