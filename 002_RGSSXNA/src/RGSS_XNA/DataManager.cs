@@ -194,7 +194,7 @@ namespace RGSS_XNA
             }
         }
 
-        private static string rootdir = "/sdcard/Data/Undefeated";
+        private static string rootdir = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Data", "Undefeated");
 
         internal static int savefile_max_overwritten
         {

@@ -725,7 +725,7 @@ namespace RGSS_XNA
 
             GamePadThumbSticks sticks = gamepad.ThumbSticks;
             GamePadTriggers triggers = gamepad.Triggers;
-            buttons |= gamepad.Buttons.buttons;
+            foreach (Buttons b in Enum.GetValues(typeof(Buttons))) if (gamepad.IsButtonDown(b)) buttons |= b;
             GamePadButtons buttons2 = new GamePadButtons(buttons);
             // Directions from the touch pad are added to the real pad's; either one pressed gives
             // Pressed.

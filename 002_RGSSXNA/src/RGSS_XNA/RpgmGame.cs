@@ -255,9 +255,10 @@ namespace RGSS_XNA
                 Graphics.Draw();
             }
             base.Draw(gameTime);
-            // Stays false until the first frame is set up, so start-up is not repeated before
-            // setup_first_frame has run; after that, each Draw allows one more game step.
-            do_update = !first_frame;
+            // Until the first frame is set up, only the start-up task sets it (Draw leaves it as
+            // it is, so a task that ends between Update and Draw is not lost); after that, each
+            // Draw allows one more game step.
+            if (!first_frame) do_update = true;
         }
 
         protected override void OnExiting(object sender, EventArgs args)

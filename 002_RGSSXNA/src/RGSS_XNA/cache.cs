@@ -78,7 +78,7 @@ namespace RGSS_XNA
     public static T1[] load_datas<T1>(string p)
       where T1 : IBinarizable
     {
-      using(var f = Content.OpenStream(p+".bin"))
+      using(var f = TitleContainer.OpenStream(global::System.IO.Path.Combine(Content.RootDirectory, p + ".bin")))
       {
         using (var reader = new global::System.IO.BinaryReader(f))
         {
@@ -94,7 +94,7 @@ namespace RGSS_XNA
 
     public static T1 load_data<T1>(string p) where T1 : IBinarizable, new()
     {
-      using(var f = Content.OpenStream(p+".bin"))
+      using(var f = TitleContainer.OpenStream(global::System.IO.Path.Combine(Content.RootDirectory, p + ".bin")))
       {
         using (var reader = new global::System.IO.BinaryReader(f))
         {

@@ -100,7 +100,7 @@ namespace Microsoft.Xna.Framework.Content
 		
 		#endregion
 
-		public override Stream OpenStream(string assetName)
+		protected override Stream OpenStream(string assetName)
 		{
 			if (this.zif == null)
 				return base.OpenStream(assetName);
@@ -149,10 +149,19 @@ namespace Microsoft.Xna.Framework.Content
 		static string[] textureExtensions = { ".jpg", ".bmp", ".jpeg", ".png", ".gif" };
 		static string[] songExtensions = { ".mp3", ".ogg", ".mid" };
 		static string[] soundEffectExtensions =  { ".wav", ".mp3", ".ogg", ".mid" };
-		protected override string Normalize<T>(string assetName)
+		// ContentManager 3.8 reads only .xnb; an asset the expansion file holds raw is found here.
+		public override T Load<T>(string assetName)
+		{
+			string rawName = Normalize<T>(assetName);
+			if (rawName == null)
+				return base.Load<T>(assetName);
+			return (T)ReadRawAsset<T>(rawName, assetName);
+		}
+
+		protected string Normalize<T>(string assetName)
 		{
 			if (this.zif == null)
-				return base.Normalize<T>(assetName);
+				return null;
 
 			if (typeof(T) == typeof(Texture2D) || typeof(T) == typeof(Texture))
 			{
@@ -170,10 +179,6 @@ namespace Microsoft.Xna.Framework.Content
 			{
 				return Normalize(assetName, soundEffectExtensions);
 			}
-			else if (typeof(T) == typeof(Video))
-			{
-				throw new NotImplementedException();
-			}
 			else if (typeof(T) == typeof(Effect))
 			{
 				throw new NotImplementedException();
@@ -183,11 +188,9 @@ namespace Microsoft.Xna.Framework.Content
 			return null;
 		}
 
-		protected override object ReadRawAsset<T>(
+		protected object ReadRawAsset<T>(
 			string assetName, string originalAssetName)
 		{
-			if (this.zif == null)
-				return base.ReadRawAsset<T>(assetName, originalAssetName);
 
 			if (typeof(T) == typeof(Texture2D) || typeof(T) == typeof(Texture))
 			{
@@ -206,7 +209,7 @@ namespace Microsoft.Xna.Framework.Content
 					
 					// The texture is decoded inside the lock because the buffer is filled from the
 					// shared archive.
-					texture = Texture2D.FromStream(this.graphicsDeviceService.GraphicsDevice, output);
+					texture = Texture2D.FromStream(((IGraphicsDeviceService)ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice, output);
 	
 					output.Close();	
 				}
@@ -221,19 +224,19 @@ namespace Microsoft.Xna.Framework.Content
 			}
 			else if (typeof(T) == typeof(Song))
 			{
-				// Audio is handed the archive path, entry offset and compressed size instead of
-				// decoded bytes, which presumes such entries are stored uncompressed.
-				ZipEntry entry = zif.GetEntry(assetName);				
-				return (Song)new Song(obbPath, zif.LocateEntry(entry), entry.CompressedSize);
+				// A song plays from a file, so the entry is copied out of the archive first.
+				string songPath = Path.Combine(Path.GetTempPath(), assetName);
+				Directory.CreateDirectory(Path.GetDirectoryName(songPath));
+				lock (ContentManagerLock)
+					using (Stream file = zif.GetInputStream(zif.GetEntry(assetName)), copy = File.Create(songPath))
+						file.CopyTo(copy);
+				return Song.FromUri(originalAssetName, new Uri(songPath));
 			}
 			else if (typeof(T) == typeof(SoundEffect))
 			{
-				ZipEntry entry = zif.GetEntry(assetName);
-				return (SoundEffect)new SoundEffect(obbPath, zif.LocateEntry(entry), entry.CompressedSize);	
-			}
-			else if (typeof(T) == typeof(Video))
-			{
-				throw new NotImplementedException();
+				lock (ContentManagerLock)
+					using (Stream file = zif.GetInputStream(zif.GetEntry(assetName)))
+						return SoundEffect.FromStream(file);
 			}
 			else if (typeof(T) == typeof(Effect))
 			{
