@@ -844,6 +844,7 @@ internal void setup_fog_basic() {
 }
 
 internal void update_fog() {
+	fog.update();
 }
 #endregion
 #region Region Event
