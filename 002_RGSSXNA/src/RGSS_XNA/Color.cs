@@ -167,7 +167,7 @@ namespace RGSS_XNA
             {
                 // The value is clamped before the byte cast, so 300 becomes 255 and -5 becomes 0
                 // instead of wrapping around. Fractions are truncated.
-                _premultiplied_color.R = (byte)Mathf.Clamp(value, 0.0f, 255.0f);
+                _premultiplied_color.R = (byte)MathHelper.Clamp(value, 0.0f, 255.0f);
             }
         }
 
@@ -182,7 +182,7 @@ namespace RGSS_XNA
             }
             set
             {
-                _premultiplied_color.G = (byte)Mathf.Clamp(value, 0.0f, 255.0f);
+                _premultiplied_color.G = (byte)MathHelper.Clamp(value, 0.0f, 255.0f);
             }
         }
 
@@ -197,7 +197,7 @@ namespace RGSS_XNA
             }
             set
             {
-                _premultiplied_color.B = (byte)Mathf.Clamp(value, 0.0f, 255.0f);
+                _premultiplied_color.B = (byte)MathHelper.Clamp(value, 0.0f, 255.0f);
             }
         }
 
@@ -214,7 +214,7 @@ namespace RGSS_XNA
             {
                 // Clamping comes first so the same clamped value is used for the new alpha and for
                 // scaling the original channels.
-                value = Mathf.Clamp(value, 0.0f, 255.0f);
+                value = MathHelper.Clamp(value, 0.0f, 255.0f);
                 _premultiplied_color.A = (byte)value;
                 if (has_original_color)
                 {

@@ -1,10 +1,9 @@
 using System;
 using RPG;
-using RPGMX_COMMON;
 using GenericsPlus;
 
 using System.IO;
-using Marshal=Cs.Marshal;
+using Marshal=RGSS_XNA.Marshal;
 
 namespace RGSS_XNA
 {
@@ -45,7 +44,7 @@ namespace RGSS_XNA
             Globals.data_animations     = load_datas<global::RPG.Animation> ("Data/Animations");
             Globals.data_tilesets       = load_datas<global::RPG.Tileset>   ("Data/Tilesets");
             Globals.data_common_events  = load_datas<global::RPG.CommonEvent>("Data/CommonEvents");
-            Globals.data_system         = load_data<RGSS_XNA.RPG.System>  ("Data/System");
+            Globals.data_system         = load_data<RPG.System>  ("Data/System");
             Globals.data_mapinfos       = load_datas<global::RPG.MapInfos>  ("Data/MapInfos");
         }
 

@@ -55,6 +55,10 @@ public static class StringExtensions
     {
         return text.ToUpperInvariant();
     }
+    /// <summary>string.Format, as GM.sprintf.</summary>
+    public static string f(this string format, params object[] args) { return string.Format(format, args); }
+    /// <summary>Regex split, as GM.split.</summary>
+    public static RList<string> split(this string s, string pattern) { return new RList<string>(Regex.Split(s, pattern)); }
 
     /// <summary>
     /// Empty lines are dropped here; Each_line below keeps them. A "\r" before each "\n" stays on
@@ -153,19 +157,6 @@ namespace RGSS_XNA
 
     static class Texture_ext
     {
-        public static Texture2D Crop(this Texture2D source,
-             GraphicsDevice device, int left, int top, int right, int bottom)
-        {
-            Texture2D crop = new Texture2D(device, source.Width - left - right,
-                 source.Height - top - bottom);
-
-            Microsoft.Xna.Framework.Color[] data = new Microsoft.Xna.Framework.Color[crop.Width * crop.Height];
-            source.GetData(0,new Rectangle(left, top, crop.Width, crop.Height) , data, 0, data.Length);
-
-            crop.SetData(data);
-            return crop;
-        }
-
         public static Texture2D Crop(this Texture2D source,GraphicsDevice device,Rectangle rect)
         {
             Texture2D crop = new Texture2D(device, rect.Width, rect.Height);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using GenericsPlus;
-using RGSS_XNA.RPG;
 
 namespace RGSS_XNA
 {

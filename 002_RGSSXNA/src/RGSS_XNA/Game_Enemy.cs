@@ -2,7 +2,6 @@ using IO = System.IO;
 using GenericsPlus;
 using System;
 using System.Linq;
-using RPG = RPG;
 
 namespace RGSS_XNA
 {
@@ -306,7 +305,7 @@ namespace RGSS_XNA
     {
       var pb = todd_difficulty_gmen_param_base(param_id);
       float mult = 0.0f;
-      switch (Globals.game_system.todd_difficulty) {
+      switch (Globals.game_system.norvetro_difficulty) {
         case 0:
           mult = TODDDIFFICULTY.EASYM;  break;
         case 1:

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Object = System.Object;
 using IO  = System.IO;
-using RGSS;
 using RPGX;
 
 using RPGX.Undef_Scripts;
@@ -270,7 +269,7 @@ namespace RGSS_XNA
             get { return (this.list == null || !(this.list.Count > 1)); }
         }
 
-        internal bool trigger_in(int[] triggers)
+        internal bool trigger_in(params int[] triggers)
         {
             return triggers.Contains(this.trigger);
         }

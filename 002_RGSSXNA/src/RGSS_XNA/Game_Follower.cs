@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Object = System.Object;
 using IO = System.IO;
-using RGSS;
 using GenericsPlus;
 
 namespace RGSS_XNA

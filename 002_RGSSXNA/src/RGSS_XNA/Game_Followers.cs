@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Object = System.Object;
 using IO = System.IO;
-using RGSS;
 
 namespace RGSS_XNA
 {

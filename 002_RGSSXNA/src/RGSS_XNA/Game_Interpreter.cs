@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using GenericsPlus;
 using RPG;
-using RGSS_XNA.Yanfly;
 
 //============================================================================
 // ** Game_Interpreter
@@ -508,7 +507,7 @@ namespace RGSS_XNA
                 }
                 break;
             case 3: // Timer
-                if(Globals.game_system.timer_working) {
+                if(Globals.game_timer.working) {
                     var sec = Globals.game_timer.sec;
                     // The timer test is ">=" when params[2] is 0 and "<=" otherwise. Seconds come
                     // from game_timer.

@@ -947,7 +947,7 @@ internal void pellatro_re_game_map_setup(int map_id) {
 }
 
 internal void reload_map() {
-	Map mapp = Cache.load_data<Map>("Data/Map{0:000}.rvdata2".f(map_id));
+	Map mapp = Cache.load_data<Map>("MapData/Map{0:000}".f(map_id));
 	map.data = mapp.data;
 	load_new_map_data();
 }

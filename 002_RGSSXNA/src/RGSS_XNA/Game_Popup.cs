@@ -1,5 +1,4 @@
 using System;
-using System.Generics;
 using GenericsPlus;
 
 namespace RGSS_XNA

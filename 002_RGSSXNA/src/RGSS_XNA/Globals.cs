@@ -2,11 +2,7 @@ using System;
 using System.Linq;
 using RPG;
 using System.IO;
-using RGSS_XNA.IZip;
-using RGSS_XNA.DataStructures.TmxMap;
 using GenericsPlus;
-using ICSharpCode.SharpZip.Zip;
-using MonoGameExtensions;
 using Microsoft.Xna.Framework;
 
 namespace RGSS_XNA

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input.Touch;
 using GenericsPlus;
+using Rpgmxc_lib;
 using XnaColor = Microsoft.Xna.Framework.Color;
 
 namespace RGSS_XNA

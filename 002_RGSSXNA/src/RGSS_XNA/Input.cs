@@ -193,7 +193,7 @@ namespace RGSS_XNA
         static Vector2[] vjoypad_position = new Vector2[2];
         static Vector2[] vjoypad_px_neutral = new Vector2[2] ;
         static Vector2[] vjoypad_px_current = new Vector2[2];
-        static Color[] vjoypad_color = new Color[] { Color.White, Color.White };
+        static Microsoft.Xna.Framework.Color[] vjoypad_color = new Microsoft.Xna.Framework.Color[] { Microsoft.Xna.Framework.Color.White, Microsoft.Xna.Framework.Color.White };
                 
 
         /// <summary>
@@ -767,9 +767,9 @@ namespace RGSS_XNA
         /// </summary>
         static byte[] cO = new byte[18];
 
-        private static Color color(byte b)
+        private static Microsoft.Xna.Framework.Color color(byte b)
         {
-            return new Color(b / 255f, b / 255f, b / 255f, b / 255f);
+            return new Microsoft.Xna.Framework.Color(b / 255f, b / 255f, b / 255f, b / 255f);
         }
 
         /// <summary>

@@ -13,13 +13,13 @@ namespace RGSS_XNA
     /// </summary>
     internal class Marshal
     {
-        internal static void dump(GameHeader gameHeader, FileStream file)
+        internal static void dump(GameHeader gameHeader, Stream file)
         {
             var bw = new BinaryWriter(file);
             bw.Write(gameHeader);
         }
 
-        internal static void dump(GameContents gameContents, FileStream file)
+        internal static void dump(GameContents gameContents, Stream file)
         {
             var bw = new BinaryWriter(file);
             bw.Write(gameContents);
@@ -37,7 +37,7 @@ namespace RGSS_XNA
             return gameHeader;
         }
 
-        internal static GameContents load_contents(FileStream file)
+        internal static GameContents load_contents(Stream file)
         {
             var br = new BinaryReader(file);
             GameContents gameContents = new GameContents();

@@ -269,6 +269,7 @@ namespace RGSS_XNA
         }
         public void Exit()
         {
+            base.Exit();
         }
         bool paused;
     }

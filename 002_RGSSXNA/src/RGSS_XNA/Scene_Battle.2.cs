@@ -374,17 +374,17 @@ namespace RGSS_XNA
 			scene_battle_on_actor_ok_abe();
 			status_window.show();
 			#region YEA-BattleCommandList
-			// With the battle command list option on, the command is re-entered from
-			// yea_command_id: 1 is attack, 2 is skill and 3 is item. Otherwise the usual command
+			// With the battle command list option on, the actor command window's current command
+			// (attack, skill or item) is re-entered. Otherwise the usual command
 			// window and aid swap is restored.
 			if(Globals.imported["YEA-BattleCommandList"])
 			{
-				commend_window.show();
-				switch(yea_command_id.to_i)
+				actor_command_window.show();
+				switch(actor_command_window.current_symbol)
 				{
-					case 1: command_attack(); break;
-					case 2: command_skill(); break;
-					case 3: command_item(); break;
+					case ":attack": command_attack(); break;
+					case ":skill": command_skill(); break;
+					case ":item": command_item(); break;
 				}
 			}
 			else

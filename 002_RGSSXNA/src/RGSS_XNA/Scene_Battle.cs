@@ -1,5 +1,5 @@
 using GenericsPlus;
-using RPG;using Color = System.Drawing.Color;using Math = System.Math;using Random = System.Random;using System.Collections.Generic;using String = System.String;using RegEx = TextEngine.RegEx;using Regex = System.Text.RegularExpressions.Regex;using RegexOptions_YEA = System.Text.RegularExpressions.RegexOptions;using Time = System.DateTime;using IO = System.IO.Stream;using System.Linq;using System;using System.IO;
+using RPG;using Color = System.Drawing.Color;using Math = System.Math;using Random = System.Random;using System.Collections.Generic;using String = System.String;using Regex = System.Text.RegularExpressions.Regex;using RegexOptions_YEA = System.Text.RegularExpressions.RegexOptions;using Time = System.DateTime;using IO = System.IO.Stream;using System.Linq;using System;using System.IO;
 
 namespace RGSS_XNA
 {

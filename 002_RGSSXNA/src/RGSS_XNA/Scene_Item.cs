@@ -137,7 +137,7 @@ namespace RGSS_XNA
           // Element 3 of the command config is the handler name; its first character is dropped
           // before method lookup by name.
           handler_name = (String)YEA.ITEM.CUSTOM_ITEM_COMMANDS[command][ 3];
-          System.Reflection.MethodInfo method = this.GetType().GetMethod(handler_name.Substring(1, handler_name.Length - 1));
+          System.Reflection.MethodInfo method = this.GetType().GetMethod(handler_name.Substring(1, handler_name.Length - 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
           // Commands whose handler method does not exist are left without a handler.
           if (method != null)
             category_window.set_handler(command, () => method.Invoke(this, null));

@@ -1,5 +1,4 @@
 using System;
-using RPGRGSS654;
 using GenericsPlus;
 
 namespace RGSS_XNA {

@@ -1,5 +1,3 @@
-using RPGRGSS653;
-using RPGRGSS654;
 using GenericsPlus;
 namespace RGSS_XNA {
     /// <summary>
@@ -65,10 +63,10 @@ namespace RGSS_XNA {
         internal void process_custom_commands() {
             foreach (var symbol in YEA.MENU.COMMANDS) {
                 if (!YEA.MENU.CUSTOM_COMMANDS.include_qm(symbol)) continue;
-                // Index 3 of a custom command entry names a public method on this scene, which is
+                // Index 3 of a custom command entry names a method on this scene, which is
                 // looked up by reflection on every selection.
                 var called_method = (string)YEA.MENU.CUSTOM_COMMANDS[symbol][3];
-                this.command_window.set_handler(symbol, () => this.GetType().GetMethod(called_method).Invoke(this, new object[] { }));
+                this.command_window.set_handler(symbol, () => this.GetType().GetMethod(called_method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, new object[] { }));
             }
         }
         internal void command_debug() {

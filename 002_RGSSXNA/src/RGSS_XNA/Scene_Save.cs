@@ -1,5 +1,3 @@
-using RPGRGSS653;
-using RPGRGSS654;
 
 namespace RGSS_XNA {
 	/// <summary>

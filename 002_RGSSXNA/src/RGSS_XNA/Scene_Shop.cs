@@ -1,6 +1,4 @@
 using System;
-using RPGRGSS653;
-using RPGRGSS654;
 using GenericsPlus;
 
 namespace RGSS_XNA {

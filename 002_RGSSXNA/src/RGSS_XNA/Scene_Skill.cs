@@ -1,6 +1,4 @@
 using GenericsPlus;
-using RPGRGSS653;
-using RPGRGSS654;
 
 namespace RGSS_XNA {
     /// <summary>

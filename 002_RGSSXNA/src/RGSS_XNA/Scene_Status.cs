@@ -1,4 +1,3 @@
-using RPGRGSS654;
 
 namespace RGSS_XNA {
     /// <summary>

@@ -1,4 +1,3 @@
-using RPGRGSS654;
 
 namespace RGSS_XNA {
     internal class Scene_Title : Scene_Base {

@@ -15,7 +15,7 @@ namespace RGSS_XNA
 	/// </summary>
 	public static class Sound
 	{
-		public static RGSS_XNA.RPG.System data_system;
+		public static RPG.System data_system;
 		
 		private static ContentManager Content;
 		

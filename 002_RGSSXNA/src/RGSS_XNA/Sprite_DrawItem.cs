@@ -36,7 +36,7 @@ namespace RGSS_XNA
                 {
                     // The comparison runs before clamping, so setting 300 twice stores 255 and
                     // still reruns the effect update each time.
-                    _opacity = (byte)Mathf.Clamp(value, 0, 255);
+                    _opacity = (byte)Microsoft.Xna.Framework.MathHelper.Clamp(value, 0, 255);
                     update_has_special_effect();
                 }
             }
@@ -165,9 +165,9 @@ namespace RGSS_XNA
 								if (_z != value)
 								{
 										_z = value;
-										if (jy != null)
+										if (viewport != null)
 										{
-												jy.sort_sprites(this);
+												viewport.sort_sprites(this);
 										}
 								}
 						}
@@ -310,8 +310,8 @@ namespace RGSS_XNA
 										vertexBR.Position.Y = BRY ();
 										// Changing y re-sorts the sprite, since y is the second
 										// key in the draw order after z.
-										if (this.jy != null)
-												this.jy.sort_sprites (this);
+										if (this.viewport != null)
+												this.viewport.sort_sprites (this);
 								}
 						}
 				}

@@ -132,7 +132,7 @@ namespace RGSS_XNA
             int step = FFXLFX.Fade_Time;
             if (fadein_qm)
             {
-                opacity = Mathf.Clamp(opacity + step, 0, max_opacity);
+                opacity = MathHelper.Clamp(opacity + step, 0, max_opacity);
                 if (opacity >= max_opacity)
                 {
                     opacity = max_opacity;

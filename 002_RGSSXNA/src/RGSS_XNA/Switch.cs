@@ -1,4 +1,3 @@
-using System.Generics;
 using GenericsPlus;
 
 namespace RGSS_XNA

@@ -3,10 +3,8 @@ using GenericsPlus;
 using RGSS_XNA;
 using RPG;
 
-namespace RGSS_XNA
+namespace RPG
 {
-	namespace RPG
-	{
 		/// <summary>
 		/// System settings record. Its read and write sequences must stay in lockstep.
 		/// </summary>
@@ -278,4 +276,3 @@ namespace RGSS_XNA
 			}
 		}
 	}
-}

@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GenericsPlus;
-using RGSS_XNA.RPG;
+using Rpgmxc_lib;
 
 namespace RGSS_XNA{
   /// <summary>

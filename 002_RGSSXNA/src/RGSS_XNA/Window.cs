@@ -189,7 +189,7 @@ namespace RGSS_XNA
     /// </summary>
     public int contents_opacity {
       get { return _contents_opacity; } 
-      set { _contents_opacity = (byte) Mathf.Clamp(value,0,255); }
+      set { _contents_opacity = (byte) MathHelper.Clamp(value,0,255); }
     }
     private int _openness = (int)255;
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Generics;
 using GenericsPlus;
 using Microsoft.Xna.Framework.Input;
 

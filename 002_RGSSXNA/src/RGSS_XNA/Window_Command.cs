@@ -1,9 +1,6 @@
 using System;
 using RPG;
 using GenericsPlus;
-using ICSharpCode.SharpZip.Zip;
-using ICSharpCode.SharpZip.GZip;
-using ICSharpCode.SharpZip.Core;
 
 namespace RGSS_XNA
 {

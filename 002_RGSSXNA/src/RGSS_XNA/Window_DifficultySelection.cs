@@ -1,8 +1,5 @@
 using System;
 using System.Drawing;
-using ICSharpCode.SharpZip.Zip;
-using ICSharpCode.SharpZip.GZip;
-using ICSharpCode.SharpZip.Core;
 using RGSS_XNA;
 using RPG;
 

@@ -1,4 +1,3 @@
-using rubim;
 
 namespace RGSS_XNA
 {

@@ -1,4 +1,3 @@
-using System.Generics;
 using GenericsPlus;
 using Microsoft.Xna.Framework;
 

@@ -1,5 +1,4 @@
 using RGSS_XNA;
-using rubim;
 
 namespace RGSS_XNA
 {
@@ -26,9 +25,9 @@ namespace RGSS_XNA
 		}
 
 		internal override void make_command_list() {
-			add_command(Vocab.to_title, "to_title");
-			add_command(Vocab.shutdown, "shutdown");
-			add_command(Vocab.cancel, "cancel");
+			add_command(Vocab.to_title, ":to_title");
+			add_command(Vocab.shutdown, ":shutdown");
+			add_command(Vocab.cancel, ":cancel");
 		}
 	}
 }

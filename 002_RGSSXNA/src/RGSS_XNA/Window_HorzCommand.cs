@@ -1,8 +1,5 @@
 using RPG;
 using GenericsPlus;
-using ICSharpCode.SharpZip.Zip;
-using ICSharpCode.SharpZip.GZip;
-using ICSharpCode.SharpZip.Core;
 
 namespace RGSS_XNA
 {

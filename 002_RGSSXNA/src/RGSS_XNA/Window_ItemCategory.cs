@@ -1,5 +1,4 @@
 using RGSS_XNA;
-using rubim;
 
 namespace RGSS_XNA
 {
@@ -28,10 +27,10 @@ namespace RGSS_XNA
 			}
 		}
 		internal override void make_command_list() {
-			add_command(Vocab.item, "item");
-			add_command(Vocab.weapon, "weapon");
-			add_command(Vocab.armor, "armor");
-			add_command(Vocab.key_item, "key_item");
+			add_command(Vocab.item, ":item");
+			add_command(Vocab.weapon, ":weapon");
+			add_command(Vocab.armor, ":armor");
+			add_command(Vocab.key_item, ":key_item");
 		}
 		internal Window_ItemList item_window { set {
 				_item_window = value;

@@ -1,5 +1,4 @@
 using RGSS_XNA;
-using rubim;
 
 namespace RGSS_XNA
 {

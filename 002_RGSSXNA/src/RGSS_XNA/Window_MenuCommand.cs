@@ -1,8 +1,5 @@
 using RPG;
 using GenericsPlus;
-using ICSharpCode.SharpZip.Zip;
-using ICSharpCode.SharpZip.GZip;
-using ICSharpCode.SharpZip.Core;
 
 namespace RGSS_XNA
 {
@@ -40,7 +37,7 @@ namespace RGSS_XNA
 		[Overwrite]
 		internal int visible_line_number_overwritten_from_file_Yanfly_Ace_Menu_Engine()
 		{
-			return Mathf.Clamp(YEA.MENU.MAIN_MENU_ROWS, 1, item_max);
+			return Microsoft.Xna.Framework.MathHelper.Clamp(YEA.MENU.MAIN_MENU_ROWS, 1, item_max);
 		}
 		[Overwrite]
 		internal int alignment_overwritten_from_file_Yanfly_Ace_Menu_Engine()
@@ -114,7 +111,7 @@ namespace RGSS_XNA
 			if (!YEA.MENU.COMMON_EVENT_COMMANDS.include_qm(command)) {
 				return;
 			}
-			// Entry layout: [0] name, [1] enable switch, [2] show switch, [3] icon. A switch of 0
+			// Entry layout: [0] name, [1] enable switch, [2] show switch, [3] common event id (the ext). A switch of 0
 			// or less means always.
 			int SWITCH = (int)YEA.MENU.COMMON_EVENT_COMMANDS[command][2];	
 			bool	swich = SWITCH <= 0 || Globals.game_switches[SWITCH];
@@ -125,7 +122,7 @@ namespace RGSS_XNA
 			sDynamic SW = YEA.MENU.COMMON_EVENT_COMMANDS[command][1];
 			sDynamic ICON = YEA.MENU.COMMON_EVENT_COMMANDS[command][3];                                  
 			bool sw = (int)SW <= 0 || Globals.game_switches[(int)SW];	                          
-			add_command(NAME, command, sw, ICON);  
+			add_command(NAME, command, sw, (int)ICON);  
 		}
 		internal void process_custom_command(string command) {
 			if (!YEA.MENU.CUSTOM_COMMANDS.include_qm(command)) {

@@ -1,4 +1,3 @@
-using rubim;
 using System;
 
 namespace RGSS_XNA

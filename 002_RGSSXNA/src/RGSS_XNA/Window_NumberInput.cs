@@ -1,5 +1,4 @@
 using RGSS_XNA;
-using rubim;
 using System;
 
 namespace RGSS_XNA

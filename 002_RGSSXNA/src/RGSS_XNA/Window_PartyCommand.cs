@@ -1,4 +1,3 @@
-using System.Generics;
 using Microsoft.Xna.Framework.Input;
 using GenericsPlus;
 

@@ -3,9 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using RPG;
 using GenericsPlus;
-using ICSharpCode.SharpZip.Zip;
-using ICSharpCode.SharpZip.GZip;
-using ICSharpCode.SharpZip.Core;
 
 namespace RGSS_XNA
 {

@@ -178,7 +178,7 @@ namespace RGSS_XNA
             }
         }
 
-        public void draw_text(Rect rect, string text, int padding)
+        public void draw_text(Rect rect, string text, int padding = 0)
         {
             // Test if text can fit in rectangle
             Vector2 text_rect = this.text_size(text).Size;
@@ -302,6 +302,12 @@ namespace RGSS_XNA
             {
                 this.tex = Graphics.blur(this.tex, 1);
             });
+        }
+
+        /// <summary>As blur: swaps tex for a radially blurred copy (angle in degrees, division copies).</summary>
+        public void radial_blur(int angle, int division)
+        {
+            Threading.BlockOnUIThread(() => { this.tex = Graphics.radial_blur(this.tex, angle, division); });
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace RGSS_XNA
             return existingInstance;
         }
     }
-    public class CustomReader_System : CustomReader<RGSS_XNA.RPG.System> { }
+    public class CustomReader_System : CustomReader<RPG.System> { }
     public class CustomReader_SDictionary : CustomReader<SDictionary<int, Table>> { }
 
     #endregion

@@ -88,7 +88,7 @@ namespace RPG
         bw.Write(data_id);
         bw.Write(value);
       }
-      public Feature(int code, int data_id, float value)
+      public Feature(int code, int data_id, float value = 0)
 			{
 				this.code = code;
 				this.data_id = data_id;

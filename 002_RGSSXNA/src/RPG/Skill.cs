@@ -1,5 +1,4 @@
 using System;
-using Veldalia;
 using RPG;
 using GenericsPlus;
 using RGSS_XNA;
