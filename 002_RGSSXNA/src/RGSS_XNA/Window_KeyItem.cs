@@ -17,7 +17,7 @@ namespace RGSS_XNA
 		}
 
 		public void start() {
-			category = "key_item";
+			category = ":key_item";
 			update_placement();
 			refresh();
 			select(0);

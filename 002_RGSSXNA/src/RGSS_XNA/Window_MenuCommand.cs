@@ -111,8 +111,8 @@ namespace RGSS_XNA
 			if (!YEA.MENU.COMMON_EVENT_COMMANDS.include_qm(command)) {
 				return;
 			}
-			// Entry layout: [0] name, [1] enable switch, [2] show switch, [3] common event id (the ext). A switch of 0
-			// or less means always.
+			// Entry layout: [0] name, [1] enable switch, [2] show switch, [3] common event id (the
+			// ext, an int). A switch of 0 or less means always.
 			int SWITCH = (int)YEA.MENU.COMMON_EVENT_COMMANDS[command][2];	
 			bool	swich = SWITCH <= 0 || Globals.game_switches[SWITCH];
 			if (!swich) {
