@@ -270,6 +270,7 @@ namespace RGSS_XNA
         }
         public void Exit()
         {
+            base.Exit();
         }
         bool paused;
     }
