@@ -7,15 +7,16 @@ namespace Microsoft.Xna.Framework
     public class AndroidGameActivity : Activity
     {
     }
+}
 
-    public static class GameActivityExtensions
+/// <summary>In the global namespace, so Game.Activity is found wherever Game is.</summary>
+public static class GameActivityExtensions
+{
+    static Activity activity;
+
+    extension(Microsoft.Xna.Framework.Game)
     {
-        static Activity activity;
-
-        extension(Game)
-        {
-            /// <summary>The activity that runs the game, set before the game is built.</summary>
-            public static Activity Activity { get { return activity; } set { activity = value; } }
-        }
+        /// <summary>The activity that runs the game, set before the game is built.</summary>
+        public static Activity Activity { get { return activity; } set { activity = value; } }
     }
 }

@@ -1,3 +1,4 @@
+using GenericsPlus;
 
 namespace RGSS_XNA {
 	/// <summary>
