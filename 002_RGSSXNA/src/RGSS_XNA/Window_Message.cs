@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using GenericsPlus;
 
 namespace RGSS_XNA
@@ -23,10 +22,9 @@ namespace RGSS_XNA
 		private Stack<IEnumerator> fiber;
 		private int background, position;
 		private bool show_fast, line_show_fast, pause_skip;
-		// The text still to draw, and the drawing position: x, y, the x a new line starts at, and
-		// the height of the current line.
+		// The text still to draw, and where the next character goes.
 		private string text;
-		private int pos_x, pos_y, pos_new_x, pos_height;
+		private TextPos pos;
 
 		public Window_Message() {
 			this.initialize();
@@ -266,58 +264,49 @@ namespace RGSS_XNA
 				draw_face(Globals.game_message.face_name, Globals.game_message.face_index, 0, 0);
 			}
 			reset_font_settings();
-			pos_x = pos_new_x = new_line_x;
-			pos_y = 0;
-			pos_height = calc_line_height(text);
+			pos = new TextPos { x = new_line_x, y = 0, new_x = new_line_x, height = calc_line_height(text) };
 			clear_flags();
 		}
 		internal int new_line_x {
 			get { return Globals.game_message.face_name.empty() ? 0 : 112; }
 		}
+		/// <summary>
+		/// Draws as draw_text_ex does, waiting a frame after each character or icon unless the
+		/// text is shown fast. A line that would pass the bottom of the box, with text left, and a
+		/// form feed (with the newline that ends its line) start a new page after a pause.
+		/// </summary>
 		private IEnumerable process_character(string c) {
 			switch (c) {
-			case "\n": return process_new_line();
-			case "\f": return process_new_page();
-			case "\x1b": return process_escape_character(obtain_escape_code());
-			default: return process_normal_character(c);
-			}
-		}
-		private IEnumerable process_normal_character(string c) {
-			int text_width = text_size(c).width;
-			draw_text(pos_x, pos_y, text_width * 2, pos_height, c);
-			pos_x += text_width;
-			yield return wait_for_one_character();
-		}
-		/// <summary>
-		/// A line that would pass the bottom of the box, with text left, goes to a new page after a
-		/// pause.
-		/// </summary>
-		private IEnumerable process_new_line() {
-			line_show_fast = false;
-			pos_x = pos_new_x;
-			pos_y += pos_height;
-			pos_height = calc_line_height(text);
-			if (pos_y + pos_height > contents.height && text.Length > 0) {
+			case "\n":
+				line_show_fast = false;
+				process_new_line(ref text, pos);
+				if (pos.y + pos.height > contents.height && text.Length > 0) {
+					yield return input_pause();
+					new_page();
+				}
+				break;
+			case "\f":
+				if (text.StartsWith("\n")) {
+					text = text.Substring(1);
+				}
 				yield return input_pause();
 				new_page();
+				break;
+			case "\x1b":
+				yield return process_message_escape(obtain_escape_code(ref text));
+				break;
+			default:
+				process_normal_character(c, pos);
+				yield return wait_for_one_character();
+				break;
 			}
-		}
-		/// <summary>
-		/// A form feed ends the page; the newline that ends its line is dropped with it.
-		/// </summary>
-		private IEnumerable process_new_page() {
-			if (text.StartsWith("\n")) {
-				text = text.Substring(1);
-			}
-			yield return input_pause();
-			new_page();
 		}
 		/// <summary>
 		/// \$ opens the gold window, \. waits a quarter second and \| a second, \! waits for a
 		/// key, \&gt; and \&lt; start and stop showing the line at once, \^ skips the closing
-		/// pause; \C[n], \I[n], \{ and \} change colour, draw an icon and step the font size.
+		/// pause; the others are draw_text_ex's.
 		/// </summary>
-		private IEnumerable process_escape_character(string code) {
+		private IEnumerable process_message_escape(string code) {
 			switch (code.ToUpper()) {
 			case "$": gold_window.open(); break;
 			case ".": yield return wait(15); break;
@@ -326,28 +315,12 @@ namespace RGSS_XNA
 			case ">": line_show_fast = true; break;
 			case "<": line_show_fast = false; break;
 			case "^": pause_skip = true; break;
-			case "C": change_color(text_color(obtain_escape_param())); break;
 			case "I":
-				draw_icon(obtain_escape_param(), pos_x, pos_y);
-				pos_x += 24;
+				process_draw_icon(obtain_escape_param(ref text), pos);
 				yield return wait_for_one_character();
 				break;
-			case "{": make_font_bigger(); break;
-			case "}": make_font_smaller(); break;
+			default: process_escape_character(code, ref text, pos); break;
 			}
-		}
-		private string obtain_escape_code() {
-			string code = Regex.Match(text, @"^[\$\.\|\^!><\{\}\\]|^[A-Z]+", RegexOptions.IgnoreCase).Value;
-			text = text.Substring(code.Length);
-			return code;
-		}
-		private int obtain_escape_param() {
-			Match m = Regex.Match(text, @"^\[(\d+)\]");
-			if (!m.Success) {
-				return 0;
-			}
-			text = text.Substring(m.Length);
-			return int.Parse(m.Groups[1].Value);
 		}
 
 		/// <summary>

@@ -38,16 +38,16 @@ namespace RGSS_XNA
 			show();
 		}
 		/// <summary>
-		/// The text is drawn one window height down in contents a window height taller at each
-		/// end than the text, so scrolling from 0 starts with it just below the bottom edge.
+		/// The window is made as tall as the text and starts just below the screen; it is the
+		/// window that rises, so its contents never need to be read outside their bounds.
 		/// </summary>
 		public override void refresh() {
 			reset_font_settings();
 			update_all_text_height();
+			height = all_text_height + standard_padding * 2;
 			create_contents();
-			draw_text_ex(4, height, text);
-			oy = 0;
-			scroll_pos = 0;
+			draw_text_ex(4, 0, text);
+			y = (int)(scroll_pos = Graphics.height);
 		}
 		public void update_all_text_height() {
 			all_text_height = 1;
@@ -58,13 +58,13 @@ namespace RGSS_XNA
 			}
 			reset_font_settings();
 		}
-		public override int contents_height {
-			get { return all_text_height > 0 ? all_text_height + height * 2 : base.contents_height; }
-		}
+		/// <summary>
+		/// Ends once the last line has passed the top of the screen.
+		/// </summary>
 		public void update_message() {
-			scroll_pos += scroll_speed;
-			oy = (int)scroll_pos;
-			if (scroll_pos >= all_text_height + height) {
+			scroll_pos -= scroll_speed;
+			y = (int)scroll_pos;
+			if (scroll_pos <= -height) {
 				terminate_message();
 			}
 		}
