@@ -1,6 +1,3 @@
-using System;
-using GenericsPlus;
-
 namespace RGSS_XNA
 {
 	/// <summary>
