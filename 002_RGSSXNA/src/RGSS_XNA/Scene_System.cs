@@ -32,9 +32,11 @@ namespace RGSS_XNA
       }
       internal override void draw_item(int index)
       {
-        base.draw_item(index);
+        var rect = item_rect_for_text(index);
+        change_color(normal_color, command_enabled(index));
+        draw_text(rect, command_name(index));
         string value = value_text(list[index].symbol);
-        if (value != null) draw_text(item_rect_for_text(index), value, 2);
+        if (value != null) draw_text(rect, value, 2);
       }
       internal string value_text(string symbol)
       {

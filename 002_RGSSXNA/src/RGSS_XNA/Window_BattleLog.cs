@@ -67,7 +67,7 @@ namespace RGSS_XNA
 		public override void refresh() {
 			// The band behind the text covers exactly the lines in use.
 			back_sprite.bitmap.clear();
-			back_sprite.bitmap.fill_rect(0, padding, width, line_number * line_height, new Color(0, 0, 0, 64));
+			if (line_number > 0) back_sprite.bitmap.fill_rect(0, padding, width, line_number * line_height, new Color(0, 0, 0, 64));
 			contents.clear();
 			for (int i = 0; i < line_number; i++) draw_line(i);
 		}
