@@ -256,7 +256,7 @@ def characters():
                 for p in range(3):
                     x, y = bx + p * 32, by + d * 32
                     if monster:
-                        c = hue(.75 + n * .03, .6, .35 + n * .05)
+                        c = hue(.7 + n * .125, .6, .5 + n % 2 * .25)
                         img.ellipse(x + 16, y + 18 + (p == 1), 12, 12, c)
                         img.poly([(x + 6 + (p - 1) * 2, y + 22), (x + 2, y + 31), (x + 12, y + 28)], c)
                         img.poly([(x + 26 - (p - 1) * 2, y + 22), (x + 30, y + 31), (x + 20, y + 28)], c)
