@@ -165,5 +165,11 @@ namespace RGSS_XNA
             br.Read(ref cloned_actions);
         }
         #endregion
+        /// <summary>
+        /// Hooks of YEA-LunaticObjects and YEA-CastAnimations, which are not imported: no item
+        /// carries after-use effects or a cast animation, so both do nothing.
+        /// </summary>
+        internal void lunacity_use_item_after() { }
+        internal void cast_animation() { }
     }
 }

@@ -35,6 +35,12 @@ namespace RGSS_XNA
         /// Battle member of array
         /// </summary>
         public RList<int> battle_members_array = null;
+        /// <summary>
+        /// The party's battle command and whether it clears at each turn end (YEA-CommandParty, not
+        /// imported); neither is saved.
+        /// </summary>
+        internal bool command_auto_end;
+        internal Game_Action partyCommandAction = new Game_Action();
 
         public Game_Party()
         {

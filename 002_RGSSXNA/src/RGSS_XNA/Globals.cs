@@ -1313,4 +1313,50 @@ namespace RGSS_XNA
 		}
         #endregion 
 	}
+
+	/// <summary>
+	/// Static home of the database and the game objects, as the Ruby globals were.
+	/// DataManager fills the database and creates, saves and loads the game objects.
+	/// </summary>
+	internal static class Globals
+	{
+		internal static RPG.Actor[] data_actors;
+		internal static RPG.Class[] data_classes;
+		internal static RPG.Skill[] data_skills;
+		internal static RPG.Item[] data_items;
+		internal static RPG.Weapon[] data_weapons;
+		internal static RPG.Armor[] data_armors;
+		internal static RPG.Enemy[] data_enemies;
+		internal static RPG.Troop[] data_troops;
+		internal static RPG.State[] data_states;
+		internal static RPG.Animation[] data_animations;
+		internal static RPG.Tileset[] data_tilesets;
+		internal static RPG.CommonEvent[] data_common_events;
+		internal static RPG.MapInfos[] data_mapinfos;
+		internal static RPG.System data_system;
+		internal static SDictionary<int, Table> data_passages;
+
+		internal static Game_Temp game_temp;
+		internal static Game_System game_system;
+		internal static Game_Timer game_timer;
+		internal static Game_Message game_message;
+		internal static Game_Switches game_switches;
+		internal static Game_Variables game_variables;
+		internal static Game_SelfSwitches game_self_switches;
+		internal static Game_Actors game_actors;
+		internal static Game_Party game_party;
+		internal static Game_Troop game_troop;
+		internal static Game_Map game_map;
+		internal static Game_Player game_player;
+
+		/// <summary>
+		/// Battle test and test play; both stay false in a normal run.
+		/// </summary>
+		internal static bool BTEST, TEST;
+		/// <summary>
+		/// Names of the optional scripts present; none is, so every lookup reads false.
+		/// </summary>
+		internal static RDictionary<string, bool> imported = new RDictionary<string, bool>();
+		internal static Sprite_Mouse mouse;
+	}
 }

@@ -512,6 +512,11 @@ namespace RGSS_XNA
         }
 
         public static void frame_reset() { }//do nothing
+        /// <summary>
+        /// MonoGame's desktop build has no video playback, so the movie is skipped and the event
+        /// goes on.
+        /// </summary>
+        internal static void play_movie(string filename) { }
 
         public static void clear_rect(RenderTarget2D rt, Rect rectangle)
         {

@@ -92,6 +92,11 @@ namespace RGSS_XNA
 		static Song BGMonMediaPlayer;
 		
 		/// <summary>
+		/// MonoGame plays music from Song assets only, so there is no MIDI synthesizer to set up.
+		/// </summary>
+		internal static void setup_midi() { }
+		
+		/// <summary>
 		/// Index into the system sound table; the methods below each play one fixed entry.
 		/// </summary>
 		public static void play_system_sound(int n)

@@ -6,6 +6,16 @@ namespace Rpgmxc_lib
     static class GraphicStates
     {
         internal static SamplerState wrappingSampler = new SamplerState { AddressU=TextureAddressMode.Wrap, AddressV = TextureAddressMode.Wrap};
+        internal static SamplerState CompatiblePointSampler = SamplerState.PointClamp;
+        internal static RasterizerState ScissorTestRasterizer = new RasterizerState { ScissorTestEnable = true };
+        /// <summary>
+        /// Tint passes add or subtract a colour only where the picture is drawn (scaled by its
+        /// alpha, as colours are premultiplied), leaving alpha as it is.
+        /// </summary>
+        internal static BlendState tintAdd = new BlendState { ColorSourceBlend = Blend.DestinationAlpha, ColorDestinationBlend = Blend.One,
+            AlphaSourceBlend = Blend.Zero, AlphaDestinationBlend = Blend.One };
+        internal static BlendState tintSubtract = new BlendState { ColorSourceBlend = Blend.DestinationAlpha, ColorDestinationBlend = Blend.One,
+            ColorBlendFunction = BlendFunction.ReverseSubtract, AlphaSourceBlend = Blend.Zero, AlphaDestinationBlend = Blend.One };
 
         #region LightingMode
         /// <summary>
