@@ -18,7 +18,7 @@ namespace RGSS_XNA
 		/// <summary>
 		/// 0 easy, 1 normal, 2 heroic, 3 hard; enemy parameters scale with it.
 		/// </summary>
-		internal int todd_difficulty = 1;
+		internal int norvetro_difficulty = 1;
 		Tone _window_tone;
 		BGM _battle_bgm, saved_bgm, bgm_on_save;
 		ME _battle_end_me;
@@ -37,13 +37,13 @@ namespace RGSS_XNA
 		public Game_System() { }
 
 		/// <summary>
-		/// Falls back to the database's tone until an event changes it; a change re-tints the
-		/// windowskin.
+		/// The tone windows take (Window_Base follows it each frame); until an event sets one, the
+		/// tone in use.
 		/// </summary>
 		internal Tone window_tone
 		{
 			get { return _window_tone ?? Window.tone; }
-			set { _window_tone = value; Window.tone = value; }
+			set { _window_tone = value; }
 		}
 		internal BGM battle_bgm
 		{
@@ -57,7 +57,6 @@ namespace RGSS_XNA
 		}
 		internal string battle_system { get { return ":dtb"; } }
 		internal bool japanese { get { return Globals.data_system.japanese; } }
-		internal bool timer_working { get { return Globals.game_timer.working; } }
 		internal int playtime { get { return (int)(Graphics.frame_count / Graphics.frame_rate); } }
 		internal string playtime_s
 		{
@@ -73,14 +72,13 @@ namespace RGSS_XNA
 			bgs_on_save = BGS.last ?? new BGS();
 		}
 		/// <summary>
-		/// Play time goes on from the save, and the music and tone playing then come back.
+		/// Play time goes on from the save, and the music playing then comes back.
 		/// </summary>
 		internal void on_after_load()
 		{
 			Graphics.frame_count = frames_on_save;
 			bgm_on_save.play(0);
 			bgs_on_save.play();
-			if (_window_tone != null) Window.tone = _window_tone;
 		}
 		internal void save_bgm() { saved_bgm = BGM.last; }
 		internal void replay_bgm() { if (saved_bgm != null) saved_bgm.replay(); }
@@ -227,7 +225,7 @@ namespace RGSS_XNA
 			bw.Write(save_count);
 			bw.Write(battle_count);
 			bw.Write(version_id);
-			bw.Write(todd_difficulty);
+			bw.Write(norvetro_difficulty);
 			bw.Write(frames_on_save);
 			bw.Write(_window_tone);
 			bw.Write(_battle_bgm);
@@ -254,7 +252,7 @@ namespace RGSS_XNA
 			save_count = br.ReadInt32();
 			battle_count = br.ReadInt32();
 			version_id = br.ReadInt32();
-			todd_difficulty = br.ReadInt32();
+			norvetro_difficulty = br.ReadInt32();
 			frames_on_save = br.ReadInt64();
 			br.Read(ref _window_tone);
 			br.Read(ref _battle_bgm);
