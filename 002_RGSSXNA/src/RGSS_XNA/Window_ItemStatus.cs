@@ -117,6 +117,14 @@ namespace RGSS_XNA
       else if (t.per_params[param_id] != 0 && t.@params[param_id] == 0) { draw_percent_param(param_id, dx, dy, dw); }
       else { draw_set_param(param_id, dx, dy, dw); }
     }
+    internal string draw_set_param(int param_id, int dx, int dy, int dw)
+    {
+      int value = (item as EquipItem).@params[param_id];
+      change_color(param_change_color(value));
+      string text = value > 0 ? "+" + value : value.ToString();
+      draw_text(new object[]{dx + 4, dy, dw - 8, line_height, text, 2});
+      return text;
+    }
     internal string draw_percent_param(int param_id, int dx, int dy, int dw)
     {
       int value = (item as EquipItem).per_params[param_id];
