@@ -1,17 +1,14 @@
 // Stand-in for the Android host: it does what Android does when the app is launched, creating
-// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate. The mouse stands
-// in for the touch screen.
+// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate.
 using System;
 using System.Linq;
 using System.Reflection;
 using Android.App;
-using Microsoft.Xna.Framework.Input.Touch;
 
 static class AndroidHost
 {
     static void Main()
     {
-        TouchPanel.EnableMouseTouchPoint = true;
         Type launcher = Assembly.GetExecutingAssembly().GetTypes()
             .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
         var activity = (Activity)Activator.CreateInstance(launcher);

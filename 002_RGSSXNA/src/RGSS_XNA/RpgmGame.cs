@@ -37,7 +37,7 @@ namespace RGSS_XNA
             // Resuming is set here and cleared only at the end of WakeUp, so drawing and updates
             // stay off until then.
             paused = true;
-            Resuming = true;
+            Resuming = !first_frame; // before the first frame there is nothing yet to resume
             base.OnDeactivated(sender, args);
         }
 
@@ -120,7 +120,8 @@ namespace RGSS_XNA
                 YEA.CORE.SetupByScreenSize(
                     graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight);
 
-                graphics.ApplyChanges();
+                // The device is reset on the UI thread, where OpenGL has its context.
+                Threading.BlockOnUIThread(graphics.ApplyChanges);
                 // Gives the applied back-buffer size time to take effect before Graphics.init
                 // reads the device.
                 Thread.Sleep(500);
