@@ -11,8 +11,8 @@ namespace Android.App
     {
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState) { }
         public Android.Views.View ContentView { get; private set; }
-        /// <summary>The game's view takes the touches; here the mouse stands in for the touch screen.</summary>
-        public void SetContentView(Android.Views.View view) { ContentView = view; Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true; }
+        /// <summary>The game's view takes the touches; here the host lets the mouse stand in for them.</summary>
+        public void SetContentView(Android.Views.View view) { ContentView = view; AndroidHost.TouchFromMouse(); }
         /// <summary>There is no task list to go back in: the game stays as it is.</summary>
         public bool MoveTaskToBack(bool nonRoot) { return true; }
         public Android.Content.PM.ApplicationInfo ApplicationInfo { get; } = new Android.Content.PM.ApplicationInfo { PackageName = "rgssxna" };

@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using RGSS_XNA;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The real game, started as the program starts it (its entry point: the Android host's
+    /// launcher, Activity1.OnCreate), on a thread of its own, on an X server of its own with a
+    /// window manager, at the 960x640 screen the Android stand-in reports. Tests look at and set
+    /// the game's state between frames on the game's UI thread, and touch the on-screen pads with
+    /// the mouse, as a player does.
+    /// </summary>
+    public sealed class GameSession : IDisposable
+    {
+        readonly string display = ":" + Enumerable.Range(90, 10).First(n => !File.Exists("/tmp/.X" + n + "-lock"));
+        readonly Process xvfb, wm;
+        public readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "rgssxna-tests-" + Environment.ProcessId);
+
+        public GameSession()
+        {
+            xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true });
+            for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + display.Substring(1)); i++) Thread.Sleep(50);
+            SetEnv("DISPLAY", display);
+            SetEnv("ALSOFT_DRIVERS", "null,alsa");
+            SetEnv("RGSSXNA_SDCARD", SaveRoot);
+            wm = Process.Start(new ProcessStartInfo("matchbox-window-manager", "-use_titlebar no") { RedirectStandardError = true });
+            var ui = new Thread(() =>
+            {
+                // This thread is MonoGame's UI thread, whichever thread touched its Threading first.
+                typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                    .GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Environment.CurrentManagedThreadId);
+                typeof(RpgmGame).Assembly.EntryPoint.Invoke(null, new object[0]);
+            }) { IsBackground = true, Name = "UI" };
+            ui.Start();
+            WaitFor(() => SceneManager.scene is Scene_Title, 60);
+        }
+
+        // SDL and OpenAL read the process's own environment, which Environment.SetEnvironmentVariable
+        // does not change on Linux.
+        [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
+        static void SetEnv(string name, string value) { Environment.SetEnvironmentVariable(name, value); setenv(name, value, 1); }
+
+        /// <summary>Runs on the game's UI thread between two frames.</summary>
+        public T On<T>(Func<T> f)
+        {
+            T result = default(T);
+            Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => result = f());
+            return result;
+        }
+
+        public void On(Action a) { On(() => { a(); return 0; }); }
+
+        public void WaitFor(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!On(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for the game");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Pads: the right pad's quadrants are C (lower right), B (lower left) and A (upper
+        /// right); the left pad takes a direction.</summary>
+        public void Press(string button, int ms = 120)
+        {
+            var pads = (Rectangle[])typeof(Input).GetField("DPadDests", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Rectangle r = pads[button == "C" ? 5 : button == "B" ? 4 : button == "A" ? 6 : 0];
+            int x = r.Center.X, y = r.Center.Y, d = r.Width / 3;
+            if (button == "UP") y -= d; else if (button == "DOWN") y += d; else if (button == "LEFT") x -= d; else if (button == "RIGHT") x += d;
+            Xdotool("mousemove " + x + " " + y + " mousedown 1");
+            Thread.Sleep(ms);
+            Xdotool("mouseup 1");
+            Thread.Sleep(150);
+        }
+
+        /// <summary>Presses the button until the condition holds: a window may not take input yet
+        /// while it opens or a scene fades in.</summary>
+        public void PressUntil(string button, Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!On(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out pressing " + button);
+                Press(button);
+                for (int i = 0; i < 10 && !On(condition); i++) Thread.Sleep(50);
+            }
+        }
+
+        public void Screenshot(string name)
+        {
+            Run("import", "-window root " + Path.Combine(Path.GetTempPath(), name + ".png"));
+        }
+
+        static void Xdotool(string args) { Run("xdotool", args); }
+
+        static void Run(string file, string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardError = true })) p.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            foreach (var p in new[] { wm, xvfb }) { try { p.Kill(); } catch (Exception) { } }
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameSession> { }
+}
