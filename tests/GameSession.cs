@@ -67,6 +67,25 @@ namespace Tests
             }
         }
 
+        /// <summary>What the title's New Game does, from whatever scene is running; then the map runs.</summary>
+        public void NewGame()
+        {
+            On(() =>
+            {
+                SceneManager.clear();
+                DataManager.setup_new_game();
+                Globals.game_map.autoplay();
+                SceneManager.@goto(new Scene_Map());
+            });
+            WaitFor(() => SceneManager.scene is Scene_Map map && map.spriteset != null);
+        }
+
+        /// <summary>Puts the player on the current map at (x, y), facing d (2 down, 4 left, 6 right, 8 up).</summary>
+        public void Teleport(int x, int y, int d)
+        {
+            On(() => { Globals.game_player.moveto(x, y); Globals.game_player.set_direction(d); });
+        }
+
         /// <summary>Pads: the right pad's quadrants are C (lower right), B (lower left) and A (upper
         /// right); the left pad takes a direction.</summary>
         public void Press(string button, int ms = 120)
