@@ -176,7 +176,9 @@ namespace RGSS_XNA
 				call_update_help();	
 			}
 		}
-		internal int _index;
+		// No selection until initialize: the active setter that Window.initialize calls then lays
+		// out no item before the contents exist.
+		internal int _index = -1;
 		internal int index { 
 			get {return _index;}
 			set {
