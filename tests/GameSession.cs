@@ -19,8 +19,9 @@ namespace Tests
     /// </summary>
     public sealed class GameSession : IDisposable
     {
-        readonly string display = ":" + Enumerable.Range(90, 10).First(n => !File.Exists("/tmp/.X" + n + "-lock"));
+        readonly string display = ":" + Enumerable.Range(90, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock"));
         readonly Process xvfb, wm;
+        readonly Thread ui;
         public readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "rgssxna-tests-" + Environment.ProcessId);
 
         public GameSession()
@@ -31,7 +32,8 @@ namespace Tests
             SetEnv("ALSOFT_DRIVERS", "null,alsa");
             SetEnv("RGSSXNA_SDCARD", SaveRoot);
             wm = Process.Start(new ProcessStartInfo("matchbox-window-manager", "-use_titlebar no") { RedirectStandardError = true });
-            var ui = new Thread(() =>
+            Thread.Sleep(1000); // the window manager is ready before the game's window appears
+            ui = new Thread(() =>
             {
                 // This thread is MonoGame's UI thread, whichever thread touched its Threading first.
                 typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
@@ -39,7 +41,15 @@ namespace Tests
                 typeof(RpgmGame).Assembly.EntryPoint.Invoke(null, new object[0]);
             }) { IsBackground = true, Name = "UI" };
             ui.Start();
-            WaitFor(() => SceneManager.scene is Scene_Title, 60);
+            try
+            {
+                WaitFor(() => SceneManager.scene is Scene_Title, 60);
+            }
+            catch (Exception)
+            {
+                Dispose();
+                throw;
+            }
         }
 
         // SDL and OpenAL read the process's own environment, which Environment.SetEnvironmentVariable
@@ -127,6 +137,12 @@ namespace Tests
 
         public void Dispose()
         {
+            // The game ends first, as when its window is closed; then its X server.
+            if (ui.IsAlive && SceneManager._xna_game != null)
+            {
+                On(() => SceneManager._xna_game.Exit());
+                ui.Join(10000);
+            }
             foreach (var p in new[] { wm, xvfb }) { try { p.Kill(); } catch (Exception) { } }
         }
     }
