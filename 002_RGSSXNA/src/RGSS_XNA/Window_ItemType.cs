@@ -25,6 +25,22 @@ namespace RGSS_XNA
       // starting on the first row.
       this.type = type; refresh(); activate(); select(0);
     }
+    /// <summary>
+    /// The revealed category's list: all of it first (ext names the item class), then its kinds.
+    /// </summary>
+    internal override void make_command_list()
+    {
+      if (type == null) { return; }
+      add_command(type == ":item" ? Vocab.item : type == ":weapon" ? Vocab.weapon : Vocab.armor, ":all", true, type);
+      var s = Globals.data_system;
+      if (type == ":item") { add_command("Field", ":field"); add_command("Battle", ":battle"); }
+      else if (type == ":weapon") { for (int i = 1; i < s.weapon_types.Length; i++) add_command(s.weapon_types[i], ":w_type", true, i); }
+      else
+      {
+        for (int i = 1; i < s.armor_types.Length; i++) add_command(s.armor_types[i], ":a_type", true, i);
+        for (int i = 1; i < s.terms.etypes.Length; i++) add_command(s.terms.etypes[i], ":e_type", true, i);
+      }
+    }
     public override void update()
     {
       base.update();

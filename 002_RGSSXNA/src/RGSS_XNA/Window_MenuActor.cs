@@ -13,7 +13,7 @@ namespace RGSS_XNA
 	}
 
 	internal override void process_ok() {
-		if (cursor_all) {
+		if (!cursor_all) {
 			Globals.game_party.target_actor = (Game_Actor)Globals.game_party.members[index];
 		}
 		call_ok_handler();
