@@ -63,5 +63,119 @@ namespace Tests
             Assert.Equal(210, game.On(() => Globals.game_party.members[0].hp));
             Assert.Equal(0, game.On(() => Globals.game_party.item_number(Globals.data_items[1])));
         }
+
+        /// <summary>Picks a personal command (skill, equip, status) for the party member at that index.</summary>
+        void OpenPersonal(string symbol, int member)
+        {
+            OpenMenu(symbol);
+            game.WaitFor(() => Active("status_window"));
+            game.On(() => W<Window_MenuStatus>("status_window").select(member));
+            game.Press("C");
+        }
+
+        [Fact]
+        public void Skill_heal_cast_by_Mia_heals_Alex_for_her_MP()
+        {
+            OpenPersonal(":skill", 1);
+            game.WaitFor(() => SceneManager.scene is Scene_Skill && Active("command_window"));
+            game.On(() => Globals.game_party.members[0].hp = 10);
+            int mp = game.On(() => Globals.game_party.members[1].mp);
+            game.PressUntil("C", () => Active("item_window"));
+            game.On(() => { var list = W<Window_SkillList>("item_window"); list.select(Enumerable.Range(0, list.item_max).First(i => { list.select(i); return list.item == Globals.data_skills[4]; })); });
+            game.Screenshot("menu-skill-1");
+            game.PressUntil("C", () => Active("actor_window"));
+            game.On(() => W<Window_MenuActor>("actor_window").select(0));
+            game.Press("C");
+            game.WaitFor(() => Globals.game_party.members[0].hp > 10);
+            game.Screenshot("menu-skill-2");
+            Assert.True(game.On(() => Globals.game_party.members[1].mp) < mp);
+        }
+
+        [Fact]
+        public void Equip_the_Long_Sword_raises_Alex_attack()
+        {
+            OpenPersonal(":equip", 0);
+            game.WaitFor(() => SceneManager.scene is Scene_Equip && Active("command_window"));
+            var alex = game.On(() => (Game_Actor)Globals.game_party.members[0]);
+            int atk = game.On(() => alex.atk);
+            game.PressUntil("C", () => Active("slot_window"));
+            game.PressUntil("C", () => Active("item_window"));
+            game.On(() => { var list = W<Window_EquipItem>("item_window"); for (int i = 0; i < list.item_max; i++) { list.select(i); if (list.item == Globals.data_weapons[2]) break; } });
+            game.Screenshot("menu-equip-1");
+            game.Press("C");
+            game.WaitFor(() => alex.weapons.Contains(Globals.data_weapons[2]));
+            game.Screenshot("menu-equip-2");
+            Assert.Equal(atk - game.On(() => Globals.data_weapons[1].@params[2]) + game.On(() => Globals.data_weapons[2].@params[2]), game.On(() => alex.atk));
+        }
+
+        [Fact]
+        public void Status_shows_the_picked_actor_and_page_keys_turn_to_the_next()
+        {
+            OpenPersonal(":status", 1);
+            game.WaitFor(() => SceneManager.scene is Scene_Status && Active("status_window"));
+            Assert.Equal(2, game.On(() => W<Window_Status>("status_window").actor.actor_id));
+            game.On(() => W<Window_Status>("status_window").call_handler(":pagedown"));
+            game.WaitFor(() => W<Window_Status>("status_window").actor.actor_id == 1);
+            game.Screenshot("menu-status");
+            game.PressUntil("B", () => SceneManager.scene is Scene_Menu);
+        }
+
+        [Fact]
+        public void Formation_puts_Mia_first()
+        {
+            OpenMenu(":formation");
+            game.WaitFor(() => SceneManager.scene is Scene_Party && Active("slot_window"));
+            game.PressUntil("C", () => Active("list_window"));
+            game.On(() => W<Window_Command>("list_window").select_ext(2));
+            game.Screenshot("menu-party");
+            game.Press("C");
+            game.WaitFor(() => ((Game_Actor)Globals.game_party.members[0]).actor_id == 2);
+            Assert.Equal(1, game.On(() => ((Game_Actor)Globals.game_party.members[1]).actor_id));
+        }
+
+        [Fact]
+        public void Save_opens_the_save_screen_and_cancel_comes_back()
+        {
+            OpenMenu(":save");
+            game.WaitFor(() => SceneManager.scene is Scene_Save);
+            game.Screenshot("menu-save");
+            game.PressUntil("B", () => SceneManager.scene is Scene_Menu);
+        }
+
+        [Fact]
+        public void System_changes_an_option_and_goes_to_the_title()
+        {
+            OpenMenu(":game_end");
+            game.WaitFor(() => SceneManager.scene is Scene_System && Active("command_window"));
+            int volume = game.On(() => Globals.game_system.volume(":bgm"));
+            game.On(() => W<Window_Command>("command_window").select_symbol(":bgm"));
+            game.Press("C");
+            game.WaitFor(() => Globals.game_system.volume(":bgm") != volume);
+            game.Screenshot("menu-system");
+            game.On(() => W<Window_Command>("command_window").select_symbol(":to_title"));
+            game.PressUntil("C", () => SceneManager.scene is Scene_Title);
+        }
+
+        [Fact]
+        public void Difficulty_picked_in_the_menu_is_kept_by_the_system()
+        {
+            OpenMenu(":dif");
+            game.WaitFor(() => SceneManager.scene is Scene_Difficulty && Active("command_window"));
+            game.On(() => W<Window_Command>("command_window").select_symbol(":hard"));
+            game.Screenshot("menu-difficulty");
+            game.PressUntil("C", () => SceneManager.scene is Scene_Menu);
+            Assert.Equal(3, game.On(() => Globals.game_system.norvetro_difficulty));
+        }
+
+        [Fact]
+        public void Debug_turns_a_switch_on()
+        {
+            OpenMenu(":debug");
+            game.WaitFor(() => SceneManager.scene is Scene_Debug && Active("left_window"));
+            game.PressUntil("C", () => Active("right_window"));
+            game.Press("C");
+            game.WaitFor(() => Globals.game_switches[1]);
+            game.Screenshot("menu-debug");
+        }
     }
 }

@@ -36,14 +36,14 @@ namespace RGSS_XNA
 			string name2, status;
 
 			if (mode == "switch") {
-				name2 = Globals.data_system.switches[id];
+				name2 = id < Globals.data_system.switches.Length ? Globals.data_system.switches[id] : null;
 				status = Globals.game_switches[id] ? "[ON]" : "[OFF]";
 			} else {
-				name2 = Globals.data_system.variables[id];
+				name2 = id < Globals.data_system.variables.Length ? Globals.data_system.variables[id] : null;
 				int value = Globals.game_variables[id];
 				status = value.ToString();
 			}
-			// A switch or variable with no name set draws as empty text.
+			// A switch or variable with no name set, or past the named ones, draws as empty text.
 			if (name2 == null) {
 				name2 = "";
 			}
