@@ -65,7 +65,6 @@ namespace Tests
             game.PressUntil("C", () => Active("item_window"));
             game.PressUntil("C", () => Active("actor_window"));
             game.On(() => W<Window_MenuActor>("actor_window").select(1));
-            game.Screenshot("menu-item");
             game.PressUntil("C", () => Globals.game_party.members[1].hp > 10);
             Assert.Equal(210, game.On(() => Globals.game_party.members[1].hp));
             Assert.Equal(0, game.On(() => Globals.game_party.item_number(Globals.data_items[1])));
@@ -90,11 +89,9 @@ namespace Tests
             int mp = game.On(() => Globals.game_party.members[1].mp);
             game.PressUntil("C", () => Active("item_window"));
             game.On(() => { var list = W<Window_SkillList>("item_window"); list.select(Enumerable.Range(0, list.item_max).First(i => { list.select(i); return list.item == Globals.data_skills[4]; })); });
-            game.Screenshot("menu-skill-1");
             game.PressUntil("C", () => Active("actor_window"));
             game.On(() => W<Window_MenuActor>("actor_window").select(0));
             game.PressUntil("C", () => Globals.game_party.members[0].hp > 10);
-            game.Screenshot("menu-skill-2");
             Assert.True(game.On(() => Globals.game_party.members[1].mp) < mp);
         }
 
@@ -108,9 +105,7 @@ namespace Tests
             game.PressUntil("C", () => Active("slot_window"));
             game.PressUntil("C", () => Active("item_window"));
             game.On(() => { var list = W<Window_EquipItem>("item_window"); for (int i = 0; i < list.item_max; i++) { list.select(i); if (list.item == Globals.data_weapons[2]) break; } });
-            game.Screenshot("menu-equip-1");
             game.PressUntil("C", () => alex.weapons.Contains(Globals.data_weapons[2]));
-            game.Screenshot("menu-equip-2");
             Assert.Equal(atk - game.On(() => Globals.data_weapons[1].@params[2]) + game.On(() => Globals.data_weapons[2].@params[2]), game.On(() => alex.atk));
         }
 
@@ -122,7 +117,6 @@ namespace Tests
             Assert.Equal(2, game.On(() => W<Window_Status>("status_window").actor.actor_id));
             game.On(() => W<Window_Status>("status_window").call_handler(":pagedown"));
             Wait(() => W<Window_Status>("status_window").actor.actor_id == 1);
-            game.Screenshot("menu-status");
             game.PressUntil("B", () => SceneManager.scene is Scene_Menu);
         }
 
@@ -133,7 +127,6 @@ namespace Tests
             Wait(() => SceneManager.scene is Scene_Party && Active("slot_window"));
             game.PressUntil("C", () => Active("list_window"));
             game.On(() => W<Window_Command>("list_window").select_ext(2));
-            game.Screenshot("menu-party");
             game.PressUntil("C", () => ((Game_Actor)Globals.game_party.members[0]).actor_id == 2);
             Assert.Equal(1, game.On(() => ((Game_Actor)Globals.game_party.members[1]).actor_id));
         }
@@ -143,7 +136,6 @@ namespace Tests
         {
             OpenMenu(":save");
             Wait(() => SceneManager.scene is Scene_Save);
-            game.Screenshot("menu-save");
             game.PressUntil("B", () => SceneManager.scene is Scene_Menu);
         }
 
@@ -155,7 +147,6 @@ namespace Tests
             int volume = game.On(() => Globals.game_system.volume(":bgm"));
             game.On(() => W<Window_Command>("command_window").select_symbol(":bgm"));
             game.PressUntil("C", () => Globals.game_system.volume(":bgm") != volume);
-            game.Screenshot("menu-system");
             game.On(() => W<Window_Command>("command_window").select_symbol(":to_title"));
             game.PressUntil("C", () => SceneManager.scene is Scene_Title);
         }
@@ -166,7 +157,6 @@ namespace Tests
             OpenMenu(":dif");
             Wait(() => SceneManager.scene is Scene_Difficulty && Active("command_window"));
             game.On(() => W<Window_Command>("command_window").select_symbol(":hard"));
-            game.Screenshot("menu-difficulty");
             game.PressUntil("C", () => SceneManager.scene is Scene_Menu);
             Assert.Equal(3, game.On(() => Globals.game_system.norvetro_difficulty));
         }
@@ -178,7 +168,6 @@ namespace Tests
             Wait(() => SceneManager.scene is Scene_Debug && Active("left_window"));
             game.PressUntil("C", () => Active("right_window"));
             game.PressUntil("C", () => Globals.game_switches[1]);
-            game.Screenshot("menu-debug");
         }
 
         /// <summary>Item menu with the item list of a category (":item" through its "all" type, or ":key_item") taking input.</summary>
