@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Between two tests: a new game from a scene that lets the map's last frame end.</summary>
+    /// <summary>Between two tests: a new game, from whatever scene runs (a battle too).</summary>
     static class Jobs
     {
         /// <summary>An empty scene. A scene changed from outside still finishes its frame, and the
