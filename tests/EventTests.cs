@@ -33,7 +33,7 @@ namespace Tests
         [Fact]
         public void Guide_shows_a_face_and_a_choice_and_Yes_gives_gold_items_and_a_switch()
         {
-            game.FreshGame();
+            game.NewGame();
             Talk(6, 5, 8);
             game.WaitFor(() => Globals.game_message.choice);
             Assert.Equal(("Actor1", 2), game.On(() => (Globals.game_message.face_name, Globals.game_message.face_index)));
@@ -47,7 +47,7 @@ namespace Tests
         [Fact]
         public void Guide_branches_on_switch_1()
         {
-            game.FreshGame();
+            game.NewGame();
             game.On(() => Globals.game_switches[1] = true);
             Talk(6, 5, 8);
             game.WaitFor(() => Globals.game_message.has_text);
@@ -70,7 +70,7 @@ namespace Tests
         [Fact]
         public void Counter_takes_a_number_into_variable_1_and_branches_on_it()
         {
-            game.FreshGame();
+            game.NewGame();
             Talk(10, 5, 8);
             game.PressUntil("C", () => Globals.game_message.num_input);
             game.PressUntil("UP", () => InputNumber() == 70);    // the tens digit goes up
@@ -82,7 +82,7 @@ namespace Tests
         [Fact]
         public void Healer_calls_the_common_event_that_recovers_the_party()
         {
-            game.FreshGame();
+            game.NewGame();
             game.On(() => Globals.game_party.members[0].hp = 1);
             Talk(14, 5, 8);
             game.PressUntil("C", () => Globals.game_message.has_text && Globals.game_message.texts[0].StartsWith("You rest"));
@@ -90,20 +90,20 @@ namespace Tests
             Assert.True(game.On(() => Globals.game_party.members[0].hp == Globals.game_party.members[0].mhp));
         }
 
-        [Fact] public void Merchant_opens_the_shop() { game.FreshGame(); Reaches<Scene_Shop>(18, 5, 8); }
+        [Fact] public void Merchant_opens_the_shop() { game.NewGame(); Reaches<Scene_Shop>(18, 5, 8); }
 
-        [Fact] public void Scribe_opens_name_input() { game.FreshGame(); Reaches<Scene_Name>(22, 5, 8); }
+        [Fact] public void Scribe_opens_name_input() { game.NewGame(); Reaches<Scene_Name>(22, 5, 8); }
 
-        [Fact] public void Sage_script_opens_the_difficulty_screen() { game.FreshGame(); Reaches<Scene_Difficulty>(6, 13, 2); }
+        [Fact] public void Sage_script_opens_the_difficulty_screen() { game.NewGame(); Reaches<Scene_Difficulty>(6, 13, 2); }
 
-        [Fact] public void Crystal_opens_the_save_screen() { game.FreshGame(); Reaches<Scene_Save>(10, 13, 2); }
+        [Fact] public void Crystal_opens_the_save_screen() { game.NewGame(); Reaches<Scene_Save>(10, 13, 2); }
 
-        [Fact] public void Butler_opens_the_menu() { game.FreshGame(); Reaches<Scene_Menu>(14, 13, 2); }
+        [Fact] public void Butler_opens_the_menu() { game.NewGame(); Reaches<Scene_Menu>(14, 13, 2); }
 
         [Fact]
         public void Demon_starts_the_battle_with_troop_2_without_escape()
         {
-            game.FreshGame();
+            game.NewGame();
             game.On(() => Globals.game_player.reserve_transfer(2, 7, 5, 8));
             game.WaitFor(() => Globals.game_map.map_id == 2 && !Globals.game_player.transfer);
             Talk(7, 5, 8);

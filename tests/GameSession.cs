@@ -19,7 +19,8 @@ namespace Tests
     /// </summary>
     public sealed class GameSession : IDisposable
     {
-        readonly string display = ":" + Enumerable.Range(90, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock"));
+        readonly string display = ":" + Enumerable.Range(90, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock") || !Alive(File.ReadAllText("/tmp/.X" + n + "-lock")));
+        readonly Between between = new Between();
         readonly Process xvfb, wm;
         readonly Thread ui;
         public readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "rgssxna-tests-" + Environment.ProcessId);
@@ -43,7 +44,16 @@ namespace Tests
             ui.Start();
             try
             {
-                WaitFor(() => SceneManager.scene is Scene_Title, 60);
+                Game game = null;
+                for (int i = 0; i < 600 && (game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)) == null; i++) Thread.Sleep(50);
+                Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => game.Components.Add(between));
+                for (int i = 0; !On(() => SceneManager.scene is Scene_Title); i++)
+                {
+                    Assert.True(i < 12, "the game did not reach the title");
+                    Thread.Sleep(5000);
+                    // The window manager now and then leaves the window unmapped, so it never gets the focus.
+                    Xdotool("search --name RGSSXNA windowmap windowfocus");
+                }
             }
             catch (Exception)
             {
@@ -57,11 +67,36 @@ namespace Tests
         [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         static void SetEnv(string name, string value) { Environment.SetEnvironmentVariable(name, value); setenv(name, value, 1); }
 
+        static bool Alive(string pid)
+        {
+            try { return !Process.GetProcessById(int.Parse(pid.Trim())).HasExited; } catch (Exception) { return false; }
+        }
+
+        /// <summary>Runs what the tests hand it on the UI thread after the game's step, while the
+        /// game's fiber waits for the next frame.</summary>
+        sealed class Between : IGameComponent, IUpdateable
+        {
+            readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+            public void Post(Action a) { queue.Add(a); }
+            public void Initialize() { }
+            public void Update(GameTime gameTime) { while (queue.TryTake(out var a)) a(); }
+            public bool Enabled => true;
+            public int UpdateOrder => 0;
+            public event EventHandler<EventArgs> EnabledChanged { add { } remove { } }
+            public event EventHandler<EventArgs> UpdateOrderChanged { add { } remove { } }
+        }
+
         /// <summary>Runs on the game's UI thread between two frames.</summary>
         public T On<T>(Func<T> f)
         {
             T result = default(T);
-            Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => result = f());
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                between.Post(() => { try { result = f(); } catch (Exception e) { error = e; } done.Set(); });
+                Assert.True(done.Wait(30000), "the game took no step for 30 s");
+            }
+            if (error != null) throw new Exception("in the game: " + error.Message, error);
             return result;
         }
 
@@ -77,9 +112,23 @@ namespace Tests
             }
         }
 
-        /// <summary>What the title's New Game does, from whatever scene is running; then the map runs.</summary>
+        /// <summary>An empty scene. A scene changed from outside still finishes its frame, and a
+        /// map's frame reads the new scene as its own when that is a map without a spriteset yet.</summary>
+        sealed class Pause : Scene_Base { internal bool running; internal override void update() { running = true; base.update(); } }
+
+        /// <summary>What the title's New Game does, from whatever scene is running (a battle too),
+        /// by way of an empty scene; then the map runs and has faded in.</summary>
         public void NewGame()
         {
+            var pause = new Pause();
+            On(() => SceneManager.@goto(pause));
+            // A scene left waiting on its message lets go only once the message is gone.
+            for (int i = 0; i < 200 && !On(() => pause.running); i++)
+            {
+                On(() => { Globals.game_message.clear(); Globals.game_message.visible = false; });
+                Thread.Sleep(50);
+            }
+            Assert.True(On(() => pause.running), "still in " + On(() => SceneManager.scene?.GetType().Name));
             On(() =>
             {
                 SceneManager.clear();
@@ -87,7 +136,7 @@ namespace Tests
                 Globals.game_map.autoplay();
                 SceneManager.@goto(new Scene_Map());
             });
-            WaitFor(() => SceneManager.scene is Scene_Map map && map.spriteset != null);
+            WaitFor(() => SceneManager.scene is Scene_Map map && map.spriteset != null && !Graphics.transitioning);
         }
 
         /// <summary>Puts the player on the current map at (x, y), facing d (2 down, 4 left, 6 right, 8 up).</summary>

@@ -8,29 +8,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Between two tests: a new game, from whatever scene runs (a battle too).</summary>
-    static class Jobs
-    {
-        /// <summary>An empty scene. A scene changed from outside still finishes its frame, and the
-        /// map's frame reads the new scene as its own when that is a map without a spriteset yet.</summary>
-        sealed class Pause : Scene_Base { internal bool running; internal override void update() { running = true; base.update(); } }
-
-        public static void FreshGame(this GameSession game)
-        {
-            var pause = new Pause();
-            game.On(() => SceneManager.@goto(pause));
-            // A battle left waiting on its message lets its scene go only once the message is gone.
-            for (int i = 0; i < 200 && !game.On(() => pause.running); i++)
-            {
-                game.On(() => { Globals.game_message.clear(); Globals.game_message.visible = false; });
-                System.Threading.Thread.Sleep(50);
-            }
-            Assert.True(game.On(() => pause.running), "still in " + game.On(() => SceneManager.scene?.GetType().Name + " " + Globals.game_message.busy + " " + Globals.game_map.interpreter.running));
-            game.NewGame();
-            game.WaitFor(() => !Graphics.transitioning);   // input counts once the map has faded in
-        }
-    }
-
     /// <summary>Walking on the map with the touch pads: steps, dashing, blocking, transfer, encounters.</summary>
     [Collection("Game")]
     public class MapTests
@@ -64,7 +41,7 @@ namespace Tests
         [Fact]
         public void Holding_a_direction_walks_the_player()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(14, 9, 2);
             game.PressUntil("RIGHT", () => Globals.game_player.x > 14);
             game.WaitFor(() => !Globals.game_player.moving);
@@ -75,7 +52,7 @@ namespace Tests
         [Fact]
         public void Holding_A_while_walking_dashes()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(8, 8, 6);
             Assert.Equal(4, WalkSpeed("RIGHT"));
             HoldA(true);
@@ -91,7 +68,7 @@ namespace Tests
         [Fact]
         public void A_rock_blocks_the_player_who_only_turns()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(4, 9, 2);        // rock at (3, 9)
             game.PressUntil("LEFT", () => Globals.game_player.direction == 4);
             game.Press("LEFT", 300);
@@ -102,7 +79,7 @@ namespace Tests
         [Fact]
         public void Water_blocks_the_player()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(18, 12, 2);      // water from (19, 12)
             game.PressUntil("RIGHT", () => Globals.game_player.direction == 6);
             game.Press("RIGHT", 300);
@@ -112,7 +89,7 @@ namespace Tests
         [Fact]
         public void A_person_blocks_the_player()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(6, 5, 2);        // the Guide stands at (6, 4)
             game.PressUntil("UP", () => Globals.game_player.direction == 8);
             game.Press("UP", 300);
@@ -123,7 +100,7 @@ namespace Tests
         [Fact]
         public void Stepping_on_the_east_edge_transfers_to_the_field()
         {
-            game.FreshGame();
+            game.NewGame();
             game.Teleport(27, 9, 6);
             game.PressUntil("RIGHT", () => Globals.game_map.map_id == 2);
             game.WaitFor(() => Globals.game_map.map_id == 2 && !Globals.game_player.transfer);
@@ -133,7 +110,7 @@ namespace Tests
 
         void ToField(int x, int y)
         {
-            game.FreshGame();
+            game.NewGame();
             game.On(() => Globals.game_player.reserve_transfer(2, x, y, 6));
             game.WaitFor(() => Globals.game_map.map_id == 2 && !Globals.game_player.transfer);
         }
