@@ -720,7 +720,7 @@ namespace RGSS_XNA
 
         internal static void removeItem(SortableGraphicItem item)
         {
-            allSpritesChanged = allSprites.Remove(item);
+            allSpritesChanged |= allSprites.Remove(item);
         }
 
         internal static RasterizerState setScissorRectangle(Rectangle newScissors)
