@@ -903,15 +903,15 @@ namespace RGSS_XNA
 		internal virtual void change_hp(int value, bool enable_death)
 		{
 			// When death is not allowed, any change that would bring HP to 0 or below leaves
-			// exactly 1 HP, even if HP started higher. This skips refresh, so the caller must run
-			// it.
+			// exactly 1 HP, even if HP started higher. Setting HP refreshes, so 0 HP adds the
+			// death state.
 			if (!enable_death && _hp + value <= 0)
 			{
-				_hp = 1;
+				game_battlerbase_hpequals_ehpb = 1;
 			}
 			else
 			{
-				_hp += value;
+				game_battlerbase_hpequals_ehpb += value;
 			}
 		}
 
