@@ -156,9 +156,13 @@ namespace Tests
             using (var xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true }))
             {
                 for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n); i++) Thread.Sleep(50);
+                var wmInfo = new ProcessStartInfo("matchbox-window-manager", "-use_titlebar no") { RedirectStandardError = true };
+                wmInfo.Environment["DISPLAY"] = display;
+                var wm = Process.Start(wmInfo);
+                Thread.Sleep(1000);
                 var info = new ProcessStartInfo("dotnet", "RGSSXNA.dll") { WorkingDirectory = dir, RedirectStandardError = true, RedirectStandardOutput = true };
                 info.Environment["DISPLAY"] = display;
-                info.Environment["ALSOFT_DRIVERS"] = "null";
+                info.Environment["ALSOFT_DRIVERS"] = "null,alsa";
                 info.Environment["RGSSXNA_SDCARD"] = Path.Combine(Path.GetTempPath(), "rgssxna-quit-" + Environment.ProcessId);
                 using (var game = Process.Start(info))
                 {
@@ -166,13 +170,13 @@ namespace Tests
                     {
                         var stderr = game.StandardError.ReadToEndAsync();
                         game.StandardOutput.ReadToEndAsync();
-                        Thread.Sleep(8000); // the splash and the title's fade are running
-                        Assert.False(game.HasExited, stderr.Result);
+                        Thread.Sleep(10000); // the splash is running
+                        Assert.False(game.HasExited, game.HasExited ? stderr.Result : "");
                         SendDeleteWindow(display, game.Id);
                         Assert.True(game.WaitForExit(15000), "the game did not end");
                         Assert.True(game.ExitCode == 0 && !stderr.Result.Contains("Exception"), game.ExitCode + " " + stderr.Result);
                     }
-                    finally { if (!game.HasExited) game.Kill(); xvfb.Kill(); }
+                    finally { if (!game.HasExited) game.Kill(); wm.Kill(); xvfb.Kill(); }
                 }
             }
         }
