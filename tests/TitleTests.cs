@@ -43,7 +43,6 @@ namespace Tests
         [Fact]
         public void Splash_shows_each_image_then_leads_to_the_title()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Splash_shows_each_image_then_leads_to_the_title "+DateTime.Now.ToString("T")+"\n"); //TRACE
             var splash = StartSplash();
             game.WaitFor(() => SceneManager.scene is Scene_Title, 60);
             Assert.Equal(IBG_PT.IBG.NumF, game.On(() => Shown(splash)));
@@ -52,7 +51,6 @@ namespace Tests
         [Fact]
         public void Holding_confirm_skips_the_splash_to_the_title()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Holding_confirm_skips_the_splash_to_the_title "+DateTime.Now.ToString("T")+"\n"); //TRACE
             var splash = StartSplash();
             game.WaitFor(() => Shown(splash) == 1);
             game.Press("C", 1500);
@@ -63,7 +61,6 @@ namespace Tests
         [Fact]
         public void New_game_reaches_the_first_map_with_the_player_at_the_start()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "New_game_reaches_the_first_map_with_the_player_at_the_start "+DateTime.Now.ToString("T")+"\n"); //TRACE
             ToTitle();
             game.WaitFor(() => SceneManager.scene is Scene_Title);
             game.PressUntil("C", () => SceneManager.scene is Scene_Map);
@@ -74,7 +71,6 @@ namespace Tests
         [Fact]
         public void Continue_is_disabled_without_a_save()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Continue_is_disabled_without_a_save "+DateTime.Now.ToString("T")+"\n"); //TRACE
             DeleteSaves();
             var title = ToTitle();
             Assert.False(game.On(() => title.command_window.command_enabled(1)));
@@ -89,7 +85,6 @@ namespace Tests
         [Fact]
         public void Continue_loads_the_save_and_returns_where_it_was_made()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Continue_loads_the_save_and_returns_where_it_was_made "+DateTime.Now.ToString("T")+"\n"); //TRACE
             DeleteSaves();
             game.NewGame();
             game.Teleport(20, 12, 4);
@@ -105,7 +100,6 @@ namespace Tests
         [Fact]
         public void Shutdown_leaves_the_title_waiting_in_the_background_and_it_rebuilds_on_return()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Shutdown_leaves_the_title_waiting_in_the_background_and_it_rebuilds_on_return "+DateTime.Now.ToString("T")+"\n"); //TRACE
             var title = ToTitle();
             var commands = title.command_window;
             game.PressUntil("DOWN", () => commands.current_symbol == ":shutdown");
@@ -129,7 +123,6 @@ namespace Tests
         [Fact]
         public void Game_over_when_an_event_kills_the_party_returns_to_the_title_with_confirm()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Game_over_when_an_event_kills_the_party_returns_to_the_title_with_confirm "+DateTime.Now.ToString("T")+"\n"); //TRACE
             game.NewGame();
             // Event command 311 (Change HP): all actors, decrease by 9999, knockout allowed.
             game.On(() =>
@@ -150,7 +143,20 @@ namespace Tests
         [Fact]
         public void Closing_the_window_ends_the_game_cleanly()
         {
-            File.AppendAllText("/tmp/probe81/trace.txt", "Closing_the_window_ends_the_game_cleanly "+DateTime.Now.ToString("T")+"\n"); //TRACE
+            RunGame(false, (display, game) => SendDeleteWindow(display, game.Id));
+        }
+
+        [Fact]
+        public void The_scene_loop_ending_ends_the_game_cleanly()
+        {
+            RunGame(true, (display, game) => { });
+        }
+
+        /// <summary>Runs the game as its own process for 10 s (the splash), does end, and expects the
+        /// game to end by itself with exit code 0 and no exception. With endSceneLoop, StartupHook
+        /// (below) empties the scene in the game's process at that time.</summary>
+        static void RunGame(bool endSceneLoop, Action<string, Process> end)
+        {
             int n = Enumerable.Range(60, 10).First(i => !File.Exists("/tmp/.X" + i + "-lock"));
             string display = ":" + n, dir = Path.GetDirectoryName(typeof(RpgmGame).Assembly.Location);
             using (var xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true }))
@@ -164,15 +170,16 @@ namespace Tests
                 info.Environment["DISPLAY"] = display;
                 info.Environment["ALSOFT_DRIVERS"] = "null,alsa";
                 info.Environment["RGSSXNA_SDCARD"] = Path.Combine(Path.GetTempPath(), "rgssxna-quit-" + Environment.ProcessId);
+                if (endSceneLoop) info.Environment["DOTNET_STARTUP_HOOKS"] = typeof(StartupHook).Assembly.Location;
                 using (var game = Process.Start(info))
                 {
                     try
                     {
                         var stderr = game.StandardError.ReadToEndAsync();
                         game.StandardOutput.ReadToEndAsync();
-                        Thread.Sleep(10000); // the splash is running
-                        Assert.False(game.HasExited, game.HasExited ? stderr.Result : "");
-                        SendDeleteWindow(display, game.Id);
+                        Thread.Sleep(10000);
+                        if (!endSceneLoop) Assert.False(game.HasExited, game.HasExited ? stderr.Result : "");
+                        end(display, game);
                         Assert.True(game.WaitForExit(15000), "the game did not end");
                         Assert.True(game.ExitCode == 0 && !stderr.Result.Contains("Exception"), game.ExitCode + " " + stderr.Result);
                     }
@@ -211,5 +218,19 @@ namespace Tests
             XSendEvent(d, e.window, false, IntPtr.Zero, ref e);
             XCloseDisplay(d);
         }
+    }
+}
+
+/// <summary>Loaded into the game's own process by DOTNET_STARTUP_HOOKS (only the quit test sets
+/// it): after 8 s it empties the scene on the UI thread, as a scene that leaves to no scene does.</summary>
+public static class StartupHook
+{
+    public static void Initialize()
+    {
+        new System.Threading.Thread(() =>
+        {
+            System.Threading.Thread.Sleep(8000);
+            Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => RGSS_XNA.SceneManager.@goto(null));
+        }) { IsBackground = true }.Start();
     }
 }
