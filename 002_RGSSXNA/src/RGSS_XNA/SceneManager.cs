@@ -33,7 +33,8 @@ namespace RGSS_XNA
                 _scene.main();
             }
 
-            Graphics.SetRenderTarget(null);
+            // The device is set on the UI thread, which runs queued work while it waits for the fiber.
+            Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => Graphics.SetRenderTarget(null));
             Fiber.yield();
         }
 
