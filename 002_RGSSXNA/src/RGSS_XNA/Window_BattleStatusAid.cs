@@ -24,7 +24,7 @@ namespace RGSS_XNA
 		}
 		// The one actor shown takes the whole contents.
 		internal override Rect item_rect(int index) {
-			return new Rect(0, 0, contents.width, contents.height);
+			return new Rect(0, 0, contents_width, contents_height);
 		}
 	}
 }
