@@ -56,6 +56,8 @@ class Window_ActorCommand  :  Window_Command
 		// Without an actor no commands are built, which leaves the list empty.
 		if (actor == null) return;
 		window_actorcommand_make_command_list_cab();
+		if (Globals.imported[@"YEA-BattleCommandList"]) return;
+		add_autobattle_command();
 	}
 	
 	//===============

@@ -64,6 +64,7 @@ namespace RGSS_XNA
 				{"DEBUFF", rule(2.0f, 24, 160, 130, 200)}, {"WEAK_ELE", rule(0.5f, 24, 240, 110, 80)},
 				{"IMMU_ELE", rule(0.5f, 24, 185, 235, 255)}, {"REST_ELE", rule(0.5f, 24, 145, 230, 180)},
 				{"ABSB_ELE", rule(0.5f, 24, 250, 190, 255)},
+				{"ELEMENT_1", rule(2.0f, 36, 255, 255, 255)}, {"ELEMENT_2", rule(2.0f, 36, 255, 140, 60)},
 			};
 			public static bool SHOW_ENEMY_HP_GAUGE = true, DEFEAT_ENEMIES_FIRST = false;
 			/// <summary>
