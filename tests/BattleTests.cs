@@ -37,6 +37,9 @@ namespace Tests
             game.PressUntil("C", () => Ready(Battle?.party_command_window), 60);
         }
 
+        // Under load a frame can outlast a short touch.
+        void Press(string button) { game.Press(button, 250); }
+
         /// <summary>A window takes input once it is active and fully open.</summary>
         bool Ready(Window_Selectable w) { return w != null && w.active && w.is_open && w.visible; }
 
@@ -48,11 +51,11 @@ namespace Tests
             for (int i = 0; i < 10 && game.On(() => window().current_symbol != symbol); i++)
             {
                 int last = game.On(() => window().index);
-                game.Press(dir);
-                if (game.On(() => window().index) == last) dir = "UP";   // the list does not wrap
+                Press(dir);
+                if (game.On(() => window().index == last && last == window().item_max - 1)) dir = "UP";   // the list does not wrap
             }
             Assert.Equal(symbol, game.On(() => window().current_symbol));
-            game.Press("C");
+            Press("C");
         }
 
         [Fact]
@@ -87,7 +90,7 @@ namespace Tests
             {
                 Assert.True(DateTime.Now < end, "timed out escaping");
                 if (game.On(() => Ready(Battle?.party_command_window))) Choose(() => Battle.party_command_window, ":escape");
-                else if (game.On(() => Globals.game_message.visible)) game.Press("C");
+                else if (game.On(() => Globals.game_message.visible)) Press("C");
                 else Thread.Sleep(100);
             }
             Assert.Equal(gold, game.On(() => Globals.game_party.gold));
@@ -117,19 +120,19 @@ namespace Tests
             // Alex: Item, Potion, on Mia (Window_BattleActor, one step right).
             Choose(() => Battle.actor_command_window, ":item");
             game.WaitFor(() => Ready(Private("item_window")));
-            game.Press("C");
+            Press("C");
             game.WaitFor(() => Private("actor_window").active);
-            game.Press("RIGHT");
+            Press("RIGHT");
             Assert.Equal(1, game.On(() => Private("actor_window").index));
-            game.Press("C");
+            Press("C");
             // Mia: Magic, Heal, on Alex; then the turn starts.
             game.WaitFor(() => Ready(Battle.actor_command_window) && BattleManager.actor == Actor(1));
             Choose(() => Battle.actor_command_window, ":skill");
             game.WaitFor(() => Ready(Private("skill_window")));
-            game.Press("C");
+            Press("C");
             game.WaitFor(() => Private("actor_window").active);
             Assert.Equal(0, game.On(() => Private("actor_window").index));
-            game.Press("C");
+            Press("C");
             game.WaitFor(() => BattleManager.in_turn);
             game.WaitFor(() => Ready(Battle?.party_command_window), 60);
             Assert.Equal(0, game.On(() => Globals.game_party.item_number(potion)));
