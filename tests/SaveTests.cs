@@ -33,7 +33,8 @@ namespace Tests
             // C on the file list opens the actions with Save highlighted; C again saves.
             game.PressUntil("C", () => FileScene?.action_window?.active == true);
             game.PressUntil("C", () => File.Exists(Path.Combine(SaveDir, "Save01.rvdata2c")));
-            Assert.Equal(321, game.On(() => DataManager.load_header(0).infos.gold));
+            // The slot's header tells the gold (read again if a second touch saves once more meanwhile).
+            game.WaitFor(() => DataManager.load_header(0)?.infos?.gold == 321, 5);
 
             game.On(() => { Globals.game_party.lose_gold(321); SceneManager.@goto(new Scene_Title()); });
             game.WaitFor(() => SceneManager.scene is Scene_Title);
