@@ -1,6 +1,7 @@
 // Stand-in for the Android host: it does what Android does when the app is launched, creating
-// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate; and it lets the
-// mouse stand in for the touch screen, which MonoGame's desktop build does not do by itself.
+// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate; it lets the mouse
+// stand in for the touch screen, which MonoGame's desktop build does not do by itself; and it
+// shows frames at a phone screen's 60 Hz, which an X server without vertical retrace does not.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -19,12 +20,30 @@ static class AndroidHost
         launcher.GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, new object[] { null });
     }
 
-    /// <summary>From the next frame on, the mouse's left button is a finger on the screen.</summary>
+    /// <summary>From the next frame on, the mouse's left button is a finger on the screen, and
+    /// frames come at 60 Hz.</summary>
     internal static void TouchFromMouse()
     {
         TouchPanel.EnableMouseTouchPoint = true;
         var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         game.Components.Add(new MouseTouch(game));
+        game.Components.Add(new Refresh(game));
+    }
+
+    sealed class Refresh : GameComponent
+    {
+        readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        long frames;
+
+        public Refresh(Game game) : base(game) { }
+
+        public override void Update(GameTime gameTime)
+        {
+            frames++;
+            long due = frames * System.Diagnostics.Stopwatch.Frequency / 60;
+            if (clock.ElapsedTicks > due + System.Diagnostics.Stopwatch.Frequency / 4) frames = clock.ElapsedTicks * 60 / System.Diagnostics.Stopwatch.Frequency; // fell behind: no catching up
+            while (clock.ElapsedTicks < due) System.Threading.Thread.Sleep(1);
+        }
     }
 
     sealed class MouseTouch : GameComponent

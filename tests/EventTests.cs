@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using RGSS_XNA;
 using Xunit;
@@ -18,7 +19,14 @@ namespace Tests
             game.PressUntil("C", () => Globals.game_map.interpreter.running);
         }
 
-        void Finish() { game.PressUntil("C", () => !Globals.game_map.interpreter.running && !Globals.game_message.busy); }
+        /// <summary>Lets the event end, pressing C through its last messages; a press after it has
+        /// ended would talk to the person again.</summary>
+        void Finish()
+        {
+            Func<bool> done = () => !Globals.game_map.interpreter.running && !Globals.game_message.busy;
+            for (int i = 0; i < 20 && !game.On(done); i++) System.Threading.Thread.Sleep(50);
+            game.PressUntil("C", done);
+        }
 
         /// <summary>Talks to the person until the scene the event calls runs, then goes back to the map.</summary>
         void Reaches<T>(int x, int y, int d) where T : Scene_Base

@@ -20,7 +20,7 @@ namespace Tests
         /// <summary>A new game at the scribe (22,4); C until the name table takes input, B until the name is empty.</summary>
         void OpenNameInput()
         {
-            game.NewGameFromTitle();
+            game.NewGame();
             game.Teleport(22, 5, 8);
             game.PressUntil("C", () => Table != null && Table.active && Table.is_open);
             game.PressUntil("B", () => Edit.name == "");

@@ -25,7 +25,7 @@ namespace Tests
         [Fact]
         public void The_crystal_saves_and_the_titles_continue_loads_it_back()
         {
-            game.NewGameFromTitle();
+            game.NewGame();
             // The save screen opens on the slot last used: File 1 here.
             game.On(() => { DataManager.delete_save_file(0); DataManager.last_savefile_index = 0; Globals.game_party.gain_gold(321); });
             game.Teleport(10, 13, 2);
@@ -49,7 +49,7 @@ namespace Tests
         [Fact]
         public void A_save_loads_back_every_game_object_and_the_header_tells_the_slot()
         {
-            game.NewGameFromTitle();
+            game.NewGame();
             var snapshot = game.On(() =>
             {
                 Globals.game_player.moveto(7, 11);
@@ -71,7 +71,7 @@ namespace Tests
             Assert.NotNull(snapshot);
 
             // A new game and a minute of play change everything the save holds.
-            game.NewGameFromTitle();
+            game.NewGame();
             game.On(() => Graphics.frame_count += 60 * Graphics.frame_rate);
             // Loaded and read between two frames (the timer counts down on every frame), checked
             // here: a failed assert on the UI thread would end the game.
@@ -109,7 +109,7 @@ namespace Tests
         [Fact]
         public void Delete_removes_both_files_of_the_slot_and_leaves_the_others()
         {
-            game.NewGameFromTitle();
+            game.NewGame();
             game.On(() => { DataManager.save_game(1); DataManager.save_game(2); });
             game.On(() => SceneManager.call(new Scene_Save()));
             game.WaitFor(() => SceneManager.scene is Scene_Save save && save.file_window != null);
@@ -122,19 +122,6 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(SaveDir, "Save03.rvdata2c")));
             Assert.Null(game.On(() => DataManager.load_header(1)));
             Assert.False(game.On(() => DataManager.load_game(1)));
-        }
-    }
-
-    static class FreshGame
-    {
-        /// <summary>GameSession.NewGame from the title: its action can run while a map scene is
-        /// in the middle of its update, which then finds the new map scene without a spriteset
-        /// (Mouse.grid) and ends the game. A title running first has nothing to trip on.</summary>
-        public static void NewGameFromTitle(this GameSession game)
-        {
-            game.On(() => SceneManager.@goto(new Scene_Title()));
-            game.WaitFor(() => SceneManager.scene is Scene_Title title && title.command_window != null && title.command_window.is_open);
-            game.NewGame();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Tests
         /// <summary>A new game with this gold and these potions, at the merchant (18,4); C until the shop opens.</summary>
         void OpenShop(int gold, int potions)
         {
-            game.NewGameFromTitle();
+            game.NewGame();
             game.On(() => { Globals.game_party.gain_gold(gold); Globals.game_party.gain_item(Globals.data_items[1], potions); });
             game.Teleport(18, 5, 8);
             game.PressUntil("C", () => Active("command_window"));
