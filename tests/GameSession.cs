@@ -89,6 +89,7 @@ namespace Tests
         /// <summary>Runs on the game's UI thread between two frames.</summary>
         public T On<T>(Func<T> f)
         {
+            if (Microsoft.Xna.Framework.Threading.IsOnUIThread()) return f();   // already between frames
             T result = default(T);
             Exception error = null;
             using (var done = new ManualResetEventSlim())
