@@ -28,7 +28,7 @@ namespace RGSS_XNA
     }
 
     
-    public void create_command_window()
+    public virtual void create_command_window()
     {
       command_window = new Window_GameEnd();
       command_window.set_handler(":to_title", command_to_title);

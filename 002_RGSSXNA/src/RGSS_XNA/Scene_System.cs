@@ -2,22 +2,16 @@ namespace RGSS_XNA
 {
   /// <summary>
   /// Options menu behind the Game End command: BGM, BGS and SFX volume, auto-dash and battle
-  /// animations as Game_System keeps them, then To Title and Shutdown as Scene_End does them.
+  /// animations as Game_System keeps them, then Scene_End's To Title, Shutdown and Cancel.
   /// Left and right change the line under the cursor; confirm steps or toggles it.
   /// </summary>
-  class Scene_System : Scene_MenuBase
+  class Scene_System : Scene_End
   {
     /// <summary>
     /// The option list; values are drawn right-aligned on each line.
     /// </summary>
-    internal class Window_SystemOptions : Window_Command
+    internal class Window_SystemOptions : Window_GameEnd
     {
-      internal Window_SystemOptions()
-      {
-        initialize(0, 0);
-        x = (Graphics.width - width) / 2;
-        y = (Graphics.height - height) / 2;
-      }
       internal override int window_width { get { return 320; } }
       internal override void make_command_list()
       {
@@ -26,9 +20,7 @@ namespace RGSS_XNA
         add_command("SFX Volume", ":sfx");
         add_command("Auto-Dash", ":autodash");
         add_command("Battle Animations", ":animations");
-        add_command(Vocab.to_title, ":to_title");
-        add_command(Vocab.shutdown, ":shutdown");
-        add_command(Vocab.cancel, ":cancel");
+        base.make_command_list();
       }
       internal override void draw_item(int index)
       {
@@ -80,54 +72,18 @@ namespace RGSS_XNA
       }
     }
 
-    Window_SystemOptions command_window;
-
-    internal override void start()
+    public override void create_command_window()
     {
-      base.start();
-      create_command_window();
-    }
-
-    internal override void pre_terminate()
-    {
-      base.pre_terminate();
-      close_command_window();
-    }
-
-    public void create_command_window()
-    {
-      command_window = new Window_SystemOptions();
+      var options = new Window_SystemOptions();
+      command_window = options;
       foreach (var symbol in new[] { ":bgm", ":bgs", ":sfx", ":autodash", ":animations" })
       {
         var s = symbol;
-        command_window.set_handler(s, () => { command_window.change_value(s, 10, true); command_window.activate(); });
+        options.set_handler(s, () => { options.change_value(s, 10, true); options.activate(); });
       }
-      command_window.set_handler(":to_title", command_to_title);
-      command_window.set_handler(":shutdown", command_shutdown);
-      command_window.set_handler(":cancel", return_scene);
-    }
-
-    public void close_command_window()
-    {
-      command_window.close();
-      while (!command_window.is_close)
-      {
-        update();
-      }
-    }
-
-    public void command_to_title()
-    {
-      close_command_window();
-      fadeout_all();
-      SceneManager.@goto(new Scene_Title());
-    }
-
-    public void command_shutdown()
-    {
-      close_command_window();
-      fadeout_all();
-      SceneManager.exit();
+      options.set_handler(":to_title", command_to_title);
+      options.set_handler(":shutdown", command_shutdown);
+      options.set_handler(":cancel", return_scene);
     }
   }
 }
