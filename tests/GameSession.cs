@@ -19,7 +19,7 @@ namespace Tests
     /// </summary>
     public sealed class GameSession : IDisposable
     {
-        readonly string display = ":" + Enumerable.Range(90, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock") || !Alive(File.ReadAllText("/tmp/.X" + n + "-lock")));
+        readonly string display = ":" + FreeDisplay(90);
         readonly Between between = new Between();
         readonly Process xvfb, wm;
         readonly Thread ui;
@@ -66,6 +66,12 @@ namespace Tests
         // does not change on Linux.
         [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         static void SetEnv(string name, string value) { Environment.SetEnvironmentVariable(name, value); setenv(name, value, 1); }
+
+        /// <summary>The first display number from first on whose X server, if any, is gone.</summary>
+        internal static int FreeDisplay(int first)
+        {
+            return Enumerable.Range(first, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock") || !Alive(File.ReadAllText("/tmp/.X" + n + "-lock")));
+        }
 
         static bool Alive(string pid)
         {

@@ -157,7 +157,7 @@ namespace Tests
         /// (below) empties the scene in the game's process at that time.</summary>
         static void RunGame(bool endSceneLoop, Action<string, Process> end)
         {
-            int n = Enumerable.Range(60, 10).First(i => !File.Exists("/tmp/.X" + i + "-lock"));
+            int n = GameSession.FreeDisplay(200);
             string display = ":" + n, dir = Path.GetDirectoryName(typeof(RpgmGame).Assembly.Location);
             using (var xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true }))
             {
