@@ -19,7 +19,7 @@ namespace Tests
     /// </summary>
     public sealed class GameSession : IDisposable
     {
-        readonly string display = ":" + FreeDisplay(90);
+        readonly string display;
         readonly Between between = new Between();
         readonly Process xvfb, wm;
         readonly Thread ui;
@@ -27,8 +27,7 @@ namespace Tests
 
         public GameSession()
         {
-            xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true });
-            for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + display.Substring(1)); i++) Thread.Sleep(50);
+            xvfb = StartXvfb(out display);
             SetEnv("DISPLAY", display);
             SetEnv("ALSOFT_DRIVERS", "null,alsa");
             SetEnv("RGSSXNA_SDCARD", SaveRoot);
@@ -67,15 +66,13 @@ namespace Tests
         [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         static void SetEnv(string name, string value) { Environment.SetEnvironmentVariable(name, value); setenv(name, value, 1); }
 
-        /// <summary>The first display number from first on whose X server, if any, is gone.</summary>
-        internal static int FreeDisplay(int first)
+        /// <summary>Xvfb on a display of its own choosing, returned once it takes clients (a socket
+        /// file left by a killed server would not say so).</summary>
+        internal static Process StartXvfb(out string display)
         {
-            return Enumerable.Range(first, 100).First(n => !File.Exists("/tmp/.X" + n + "-lock") || !Alive(File.ReadAllText("/tmp/.X" + n + "-lock")));
-        }
-
-        static bool Alive(string pid)
-        {
-            try { return !Process.GetProcessById(int.Parse(pid.Trim())).HasExited; } catch (Exception) { return false; }
+            var xvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 960x640x24 -nolisten tcp") { RedirectStandardOutput = true, RedirectStandardError = true });
+            display = ":" + xvfb.StandardOutput.ReadLine();
+            return xvfb;
         }
 
         /// <summary>Runs what the tests hand it on the UI thread after the game's step, while the

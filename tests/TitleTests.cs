@@ -157,11 +157,9 @@ namespace Tests
         /// (below) empties the scene in the game's process at that time.</summary>
         static void RunGame(bool endSceneLoop, Action<string, Process> end)
         {
-            int n = GameSession.FreeDisplay(200);
-            string display = ":" + n, dir = Path.GetDirectoryName(typeof(RpgmGame).Assembly.Location);
-            using (var xvfb = Process.Start(new ProcessStartInfo("Xvfb", display + " -screen 0 960x640x24 -nolisten tcp") { RedirectStandardError = true }))
+            string display, dir = Path.GetDirectoryName(typeof(RpgmGame).Assembly.Location);
+            using (var xvfb = GameSession.StartXvfb(out display))
             {
-                for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + n); i++) Thread.Sleep(50);
                 var wmInfo = new ProcessStartInfo("matchbox-window-manager", "-use_titlebar no") { RedirectStandardError = true };
                 wmInfo.Environment["DISPLAY"] = display;
                 var wm = Process.Start(wmInfo);
