@@ -66,6 +66,19 @@ namespace Tests
         [System.Runtime.InteropServices.DllImport("libc")] static extern int setenv(string name, string value, int overwrite);
         static void SetEnv(string name, string value) { Environment.SetEnvironmentVariable(name, value); setenv(name, value, 1); }
 
+        /// <summary>The running scene's window (field or property) of that name, null while there is none.</summary>
+        public static T Window<T>(string name) where T : class
+        {
+            for (var t = SceneManager.scene?.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(SceneManager.scene);
+                var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (p != null) return (T)p.GetValue(SceneManager.scene);
+            }
+            return null;
+        }
+
         /// <summary>Xvfb on a display of its own choosing, returned once it takes clients (a socket
         /// file left by a killed server would not say so).</summary>
         internal static Process StartXvfb(out string display)

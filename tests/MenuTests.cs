@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using RGSS_XNA;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -36,25 +37,10 @@ namespace Tests
             catch (Exception) { game.Screenshot("menu-timeout"); game.On(() => Console.WriteLine("stuck in " + SceneManager.scene)); throw; }
         }
 
-        static Window_MenuCommand CommandWindow() => W<Window_MenuCommand>("command_window");
-
-        /// <summary>A window of the running scene, null while the scene has not made it.</summary>
-        static T W<T>(string name) where T : class => SceneManager.scene == null ? null : Field<T>(SceneManager.scene, name);
+        static Window_MenuCommand CommandWindow() => Window<Window_MenuCommand>("command_window");
 
         /// <summary>Whether the running scene's window of that name is there and takes input.</summary>
-        static bool Active(string name) => W<Window>(name)?.active == true;
-
-        static T Field<T>(object o, string name) where T : class
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(o);
-                var p = t.GetProperty(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-                if (p != null) return (T)p.GetValue(o);
-            }
-            return null;
-        }
+        static bool Active(string name) => Window<Window>(name)?.active == true;
 
         [Fact]
         public void Item_a_potion_on_Mia_heals_her_is_used_up_and_she_stays_the_target()
@@ -64,7 +50,7 @@ namespace Tests
             game.On(() => Globals.game_party.members[1].hp = 10);
             game.PressUntil("C", () => Active("item_window"));
             game.PressUntil("C", () => Active("actor_window"));
-            game.On(() => W<Window_MenuActor>("actor_window").select(1));
+            game.On(() => Window<Window_MenuActor>("actor_window").select(1));
             game.PressUntil("C", () => Globals.game_party.members[1].hp > 10);
             Assert.Equal(210, game.On(() => Globals.game_party.members[1].hp));
             Assert.Equal(0, game.On(() => Globals.game_party.item_number(Globals.data_items[1])));
@@ -76,7 +62,7 @@ namespace Tests
         {
             OpenMenu(symbol);
             Wait(() => Active("status_window"));
-            game.On(() => W<Window_MenuStatus>("status_window").select(member));
+            game.On(() => Window<Window_MenuStatus>("status_window").select(member));
             game.PressUntil("C", () => !(SceneManager.scene is Scene_Menu));
         }
 
@@ -88,9 +74,9 @@ namespace Tests
             game.On(() => Globals.game_party.members[0].hp = 10);
             int mp = game.On(() => Globals.game_party.members[1].mp);
             game.PressUntil("C", () => Active("item_window"));
-            game.On(() => { var list = W<Window_SkillList>("item_window"); list.select(Enumerable.Range(0, list.item_max).First(i => { list.select(i); return list.item == Globals.data_skills[4]; })); });
+            game.On(() => { var list = Window<Window_SkillList>("item_window"); list.select(Enumerable.Range(0, list.item_max).First(i => { list.select(i); return list.item == Globals.data_skills[4]; })); });
             game.PressUntil("C", () => Active("actor_window"));
-            game.On(() => W<Window_MenuActor>("actor_window").select(0));
+            game.On(() => Window<Window_MenuActor>("actor_window").select(0));
             game.PressUntil("C", () => Globals.game_party.members[0].hp > 10);
             Assert.True(game.On(() => Globals.game_party.members[1].mp) < mp);
         }
@@ -104,7 +90,7 @@ namespace Tests
             int atk = game.On(() => alex.atk);
             game.PressUntil("C", () => Active("slot_window"));
             game.PressUntil("C", () => Active("item_window"));
-            game.On(() => { var list = W<Window_EquipItem>("item_window"); for (int i = 0; i < list.item_max; i++) { list.select(i); if (list.item == Globals.data_weapons[2]) break; } });
+            game.On(() => { var list = Window<Window_EquipItem>("item_window"); for (int i = 0; i < list.item_max; i++) { list.select(i); if (list.item == Globals.data_weapons[2]) break; } });
             game.PressUntil("C", () => alex.weapons.Contains(Globals.data_weapons[2]));
             Assert.Equal(atk - game.On(() => Globals.data_weapons[1].@params[2]) + game.On(() => Globals.data_weapons[2].@params[2]), game.On(() => alex.atk));
         }
@@ -114,9 +100,9 @@ namespace Tests
         {
             OpenPersonal(":status", 1);
             Wait(() => SceneManager.scene is Scene_Status && Active("status_window"));
-            Assert.Equal(2, game.On(() => W<Window_Status>("status_window").actor.actor_id));
-            game.On(() => W<Window_Status>("status_window").call_handler(":pagedown"));
-            Wait(() => W<Window_Status>("status_window").actor.actor_id == 1);
+            Assert.Equal(2, game.On(() => Window<Window_Status>("status_window").actor.actor_id));
+            game.On(() => Window<Window_Status>("status_window").call_handler(":pagedown"));
+            Wait(() => Window<Window_Status>("status_window").actor.actor_id == 1);
             game.PressUntil("B", () => SceneManager.scene is Scene_Menu);
         }
 
@@ -126,7 +112,7 @@ namespace Tests
             OpenMenu(":formation");
             Wait(() => SceneManager.scene is Scene_Party && Active("slot_window"));
             game.PressUntil("C", () => Active("list_window"));
-            game.On(() => W<Window_Command>("list_window").select_ext(2));
+            game.On(() => Window<Window_Command>("list_window").select_ext(2));
             game.PressUntil("C", () => ((Game_Actor)Globals.game_party.members[0]).actor_id == 2);
             Assert.Equal(1, game.On(() => ((Game_Actor)Globals.game_party.members[1]).actor_id));
         }
@@ -145,9 +131,9 @@ namespace Tests
             OpenMenu(":game_end");
             Wait(() => SceneManager.scene is Scene_System && Active("command_window"));
             int volume = game.On(() => Globals.game_system.volume(":bgm"));
-            game.On(() => W<Window_Command>("command_window").select_symbol(":bgm"));
+            game.On(() => Window<Window_Command>("command_window").select_symbol(":bgm"));
             game.PressUntil("C", () => Globals.game_system.volume(":bgm") != volume);
-            game.On(() => W<Window_Command>("command_window").select_symbol(":to_title"));
+            game.On(() => Window<Window_Command>("command_window").select_symbol(":to_title"));
             game.PressUntil("C", () => SceneManager.scene is Scene_Title);
         }
 
@@ -156,7 +142,7 @@ namespace Tests
         {
             OpenMenu(":dif");
             Wait(() => SceneManager.scene is Scene_Difficulty && Active("command_window"));
-            game.On(() => W<Window_Command>("command_window").select_symbol(":hard"));
+            game.On(() => Window<Window_Command>("command_window").select_symbol(":hard"));
             game.PressUntil("C", () => SceneManager.scene is Scene_Menu);
             Assert.Equal(3, game.On(() => Globals.game_system.norvetro_difficulty));
         }
@@ -175,7 +161,7 @@ namespace Tests
         {
             OpenMenu(":item", setup);
             Wait(() => SceneManager.scene is Scene_Item && Active("category_window"));
-            game.On(() => W<Window_Command>("category_window").select_symbol(category));
+            game.On(() => Window<Window_Command>("category_window").select_symbol(category));
             game.PressUntil("C", () => Active("item_window") || Active("types_window"));
             if (!Active0("item_window")) game.PressUntil("C", () => Active("item_window"));
         }
@@ -197,8 +183,8 @@ namespace Tests
         public void A_key_item_is_listed_disabled_and_cannot_be_picked()
         {
             OpenItemList(":key_item", () => Globals.game_party.gain_item(Globals.data_items[2], 1));
-            Assert.Equal(Globals.data_items[2], game.On(() => W<Window_ItemList>("item_window").item));
-            Assert.False(game.On(() => W<Window_ItemList>("item_window").current_item_enabled));
+            Assert.Equal(Globals.data_items[2], game.On(() => Window<Window_ItemList>("item_window").item));
+            Assert.False(game.On(() => Window<Window_ItemList>("item_window").current_item_enabled));
             game.Press("C");
             game.Press("C");
             Assert.True(Active0("item_window"));
@@ -213,7 +199,7 @@ namespace Tests
             game.On(() => Globals.game_party.gain_item(Globals.data_armors[1], 1));
             game.PressUntil("C", () => Active("slot_window"));
             game.PressUntil("C", () => Active("item_window"));
-            var listed = game.On(() => { var w = W<Window_EquipItem>("item_window"); w.refresh(); return Enumerable.Range(0, w.item_max).Select(i => { w.select(i); return w.item; }).ToList(); });
+            var listed = game.On(() => { var w = Window<Window_EquipItem>("item_window"); w.refresh(); return Enumerable.Range(0, w.item_max).Select(i => { w.select(i); return w.item; }).ToList(); });
             Assert.Contains(Globals.data_weapons[2], listed);
             Assert.DoesNotContain(Globals.data_armors[1], listed);
             var alex = game.On(() => (Game_Actor)Globals.game_party.members[0]);
@@ -226,15 +212,15 @@ namespace Tests
         {
             OpenMenu(":formation", () => ((Game_Actor)Globals.game_party.members[0]).locked = true);
             Wait(() => SceneManager.scene is Scene_Party && Active("slot_window"));
-            Assert.False(game.On(() => W<Window_Command>("slot_window").current_item_enabled));
+            Assert.False(game.On(() => Window<Window_Command>("slot_window").current_item_enabled));
             game.Press("C");
             game.Press("C");
             Assert.False(Active0("list_window"));
             // Mia's slot opens, but Alex may not be moved into it.
-            game.On(() => W<Window_Command>("slot_window").select(1));
+            game.On(() => Window<Window_Command>("slot_window").select(1));
             game.PressUntil("C", () => Active("list_window"));
-            game.On(() => W<Window_Command>("list_window").select_ext(1));
-            Assert.False(game.On(() => W<Window_Command>("list_window").current_item_enabled));
+            game.On(() => Window<Window_Command>("list_window").select_ext(1));
+            Assert.False(game.On(() => Window<Window_Command>("list_window").current_item_enabled));
             game.Press("C");
             Assert.Equal(1, game.On(() => ((Game_Actor)Globals.game_party.members[0]).actor_id));
         }

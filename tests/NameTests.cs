@@ -1,6 +1,6 @@
-using System.Reflection;
 using RGSS_XNA;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -10,10 +10,6 @@ namespace Tests
         readonly GameSession game;
         public NameTests(GameSession game) { this.game = game; }
 
-        static T Window<T>(string name) where T : class
-        {
-            return SceneManager.scene is Scene_Name scene ? (T)typeof(Scene_Name).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene) : null;
-        }
         static Window_NameEdit Edit { get { return Window<Window_NameEdit>("edit_window"); } }
         static Window_NameInput Table { get { return Window<Window_NameInput>("input_window"); } }
 

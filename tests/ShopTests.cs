@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using RGSS_XNA;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -11,10 +12,6 @@ namespace Tests
         readonly GameSession game;
         public ShopTests(GameSession game) { this.game = game; }
 
-        static T Window<T>(string name) where T : class
-        {
-            return SceneManager.scene is Scene_Shop shop ? (T)typeof(Scene_Shop).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shop) : null;
-        }
         static bool Active(string name) { var w = Window<Window>(name); return w != null && w.active && w.visible; }
         static int Potions { get { return Globals.game_party.item_number(Globals.data_items[1]); } }
 
