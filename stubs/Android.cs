@@ -13,8 +13,13 @@ namespace Android.App
         public Android.Views.View ContentView { get; private set; }
         /// <summary>The game's view takes the touches; here the host lets the mouse stand in for them.</summary>
         public void SetContentView(Android.Views.View view) { ContentView = view; AndroidHost.TouchFromMouse(); }
-        /// <summary>There is no task list to go back in: the game stays as it is.</summary>
-        public bool MoveTaskToBack(bool nonRoot) { return true; }
+        /// <summary>Android takes the app off the screen; the desktop's counterpart minimizes the
+        /// game's window. Restoring it activates the game again.</summary>
+        public bool MoveTaskToBack(bool nonRoot)
+        {
+            Microsoft.Xna.Framework.Threading.BlockOnUIThread(() => AndroidHost.Minimize(ContentView.Window));
+            return true;
+        }
         public Android.Content.PM.ApplicationInfo ApplicationInfo { get; } = new Android.Content.PM.ApplicationInfo { PackageName = "rgssxna" };
         public Android.Content.PM.PackageManager PackageManager { get; } = new Android.Content.PM.PackageManager();
         public Android.Views.IWindowManager WindowManager { get; } = new Android.Views.IWindowManager();

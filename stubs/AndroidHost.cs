@@ -1,10 +1,12 @@
 // Stand-in for the Android host: it does what Android does when the app is launched, creating
-// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate; it lets the mouse
-// stand in for the touch screen, which MonoGame's desktop build does not do by itself; and it
-// shows frames at a phone screen's 60 Hz, which an X server without vertical retrace does not.
+// the activity marked [Activity(MainLauncher = true)] and calling its OnCreate; it minimizes the
+// game's window when the activity moves to the background; it lets the mouse stand in for the
+// touch screen, which MonoGame's desktop build does not do by itself; and it shows frames at a
+// phone screen's 60 Hz, which an X server without vertical retrace does not.
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Android.App;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -28,6 +30,16 @@ static class AndroidHost
         var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         game.Components.Add(new MouseTouch(game));
         game.Components.Add(new Refresh(game));
+    }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)] delegate void SdlWindowCall(IntPtr window);
+
+    /// <summary>SDL_MinimizeWindow from the SDL that MonoGame loaded (its own on x64, the system's
+    /// elsewhere).</summary>
+    internal static void Minimize(GameWindow window)
+    {
+        var sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+        Marshal.GetDelegateForFunctionPointer<SdlWindowCall>(NativeLibrary.GetExport(sdl, "SDL_MinimizeWindow"))(window.Handle);
     }
 
     sealed class Refresh : GameComponent

@@ -194,11 +194,25 @@ namespace Tests
             Run("import", "-window root " + Path.Combine(Path.GetTempPath(), name + ".png"));
         }
 
+        /// <summary>The game window's WM_STATE as the window manager keeps it (Normal, Iconic).</summary>
+        public string WindowState()
+        {
+            return Run("xprop", "-id " + Run("xdotool", "search --pid " + Environment.ProcessId).Split('\n')[0] + " WM_STATE");
+        }
+
+        /// <summary>Maps and activates the game's window again, as switching back to the app does.</summary>
+        public void Restore() { Xdotool("search --pid " + Environment.ProcessId + " windowmap windowactivate"); }
+
         static void Xdotool(string args) { Run("xdotool", args); }
 
-        static void Run(string file, string args)
+        static string Run(string file, string args)
         {
-            using (var p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardError = true })) p.WaitForExit();
+            using (var p = Process.Start(new ProcessStartInfo(file, args) { RedirectStandardError = true, RedirectStandardOutput = true }))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
         }
 
         public void Dispose()

@@ -98,26 +98,24 @@ namespace Tests
         }
 
         [Fact]
-        public void Shutdown_leaves_the_title_waiting_in_the_background_and_it_rebuilds_on_return()
+        public void Shutdown_minimizes_the_window_with_the_title_waiting_and_it_rebuilds_on_restore()
         {
             var title = ToTitle();
             var commands = title.command_window;
             game.PressUntil("DOWN", () => commands.current_symbol == ":shutdown");
             game.Press("C");
             game.WaitFor(() => commands.is_close);
-            // The stand-in's MoveTaskToBack keeps the game running as it is.
-            long frame = game.On(() => Graphics.frame_count);
-            game.WaitFor(() => Graphics.frame_count > frame + 90);
+            // MoveTaskToBack minimizes the game's window; the game runs on in the background.
+            var end = DateTime.Now.AddSeconds(20);
+            while (!game.WindowState().Contains("Iconic")) { Assert.True(DateTime.Now < end, "the window was not minimized"); Thread.Sleep(200); }
+            game.WaitFor(() => !SceneManager._xna_game.IsActive);
             Assert.Same(title, game.On(() => SceneManager.scene));
-            // Leaving for the background and coming back (RpgmGame.OnDeactivated, then WakeUp)
-            // rebuilds the title with its commands.
-            game.On(() =>
-            {
-                foreach (var name in new[] { "OnDeactivated", "OnActivated" })
-                    typeof(RpgmGame).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(SceneManager._xna_game, new object[] { null, EventArgs.Empty });
-            });
+            // Restoring the window activates the game again (RpgmGame.OnActivated, then WakeUp),
+            // which rebuilds the title with its commands.
+            game.Restore();
             game.WaitFor(() => title.command_window != commands && title.command_window.is_open);
             Assert.Same(title, game.On(() => SceneManager.scene));
+            Assert.Contains("Normal", game.WindowState());
         }
 
         [Fact]
