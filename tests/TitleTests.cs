@@ -106,8 +106,7 @@ namespace Tests
             game.Press("C");
             game.WaitFor(() => commands.is_close);
             // MoveTaskToBack minimizes the game's window; the game runs on in the background.
-            var end = DateTime.Now.AddSeconds(20);
-            while (!game.WindowState().Contains("Iconic")) { Assert.True(DateTime.Now < end, "the window was not minimized"); Thread.Sleep(200); }
+            game.WaitFor(() => game.WindowState().Contains("Iconic"));
             game.WaitFor(() => !SceneManager._xna_game.IsActive);
             Assert.Same(title, game.On(() => SceneManager.scene));
             // Restoring the window activates the game again (RpgmGame.OnActivated, then WakeUp),
