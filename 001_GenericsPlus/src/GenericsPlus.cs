@@ -61,10 +61,11 @@ public class EasySerializable: IXmlSerializable
 	
 	public void ReadXml(XmlReader reader)
 	{
-		// Steps past the wrapper start element; the wrapper element's own emptiness is checked
-		// after this move, so it is the first child that is tested.
+		// Steps past the wrapper start element; the wrapper element's own emptiness is recorded
+		// before this move.
+		bool wasEmpty = reader.IsEmptyElement;
 		reader.Read();
-		if (reader.IsEmptyElement)
+		if (wasEmpty)
 			return;
 		// Each child element name must match a public field on the runtime type, otherwise reading
 		// stops with an exception.
@@ -90,6 +91,9 @@ public class EasySerializable: IXmlSerializable
 			}
 		}
 		if (FieldType == typeof(int)) {
+			if (reader.NodeType == XmlNodeType.Attribute || reader.NodeType == XmlNodeType.Text || reader.NodeType == XmlNodeType.CDATA) {
+				return reader.ReadContentAsInt();
+			}
 			return reader.ReadElementContentAsInt();
 		}
 		// Every non-string, non-int field type needs a public parameterless constructor.
@@ -117,6 +121,11 @@ public class EasySerializable: IXmlSerializable
 					break;
 				}
 			}
+		}
+		reader.MoveToElement();
+		if (reader.IsEmptyElement) {
+			reader.Read();
+			return result;
 		}
 		reader.Read();
 		while (reader.NodeType != XmlNodeType.EndElement) {
@@ -155,8 +164,9 @@ public class EasySerializableDict<T>: IXmlSerializable
 	
 	public void ReadXml(XmlReader reader)
 	{
+		bool wasEmpty = reader.IsEmptyElement;
 		reader.Read();
-		if (reader.IsEmptyElement)
+		if (wasEmpty)
 			return;
 		while (reader.NodeType != XmlNodeType.EndElement)
 		{
@@ -206,10 +216,16 @@ public class EasySerializableDict<T>: IXmlSerializable
 				}
 			}
 		}
+		reader.MoveToElement();
+		if (reader.IsEmptyElement) {
+			reader.Read();
+			return result;
+		}
 		reader.Read();
 		while (reader.NodeType != XmlNodeType.EndElement) {
 			if (reader.NodeType == XmlNodeType.Comment) { //This allows me to ignore comments in the xml file loaded
 				reader.Read();
+				continue;
 			}
 			readField(reader, FieldType, result);
 		}
