@@ -89,7 +89,7 @@ namespace GenericsPlus
         public static string join(this IEnumerable<string> s) { return join(s, ","); }
         public static string join(this IEnumerable<string> s, string separator)
         {
-            return string.Join(separator, (from p in s where p.ToString() != null select p).ToArray());
+            return string.Join(separator, (from p in s where p != null select p).ToArray());
         }
 
         /// <summary>
