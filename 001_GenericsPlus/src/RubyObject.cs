@@ -3,6 +3,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace GenericsPlus
 {
+    [System.Serializable]
     public class RubyObject : IBinarizable
     {
         /// <summary>
