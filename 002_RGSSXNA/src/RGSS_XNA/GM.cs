@@ -77,12 +77,12 @@ namespace RGSS_XNA
             return rangen.Next(maxvalue);
         }        
         /// <summary>
-        /// Substring takes end as a length while Remove takes end - start, so the two agree only
-        /// when start is 0. For start 2, end 5 it returns 5 chars from index 2 but removes only 3.
+        /// End is exclusive: the chars from start up to end are removed from text and returned.
+        /// For start 2, end 5 it returns and removes 3 chars from index 2.
         /// </summary>
         public static string slice_ip(ref string text, int start, int end)
         {
-            string result = text.Substring(start, end);
+            string result = text.Substring(start, end - start);
             text = text.Remove(start, end - start);
             return result;
         }
