@@ -122,13 +122,14 @@ namespace RGSS_XNA
         }
 
         /// <summary>
-        /// The character list is read into a local and then dropped, so after a read characters
-        /// keeps whatever it held before. The read still has to happen to move the stream past it.
+        /// The character list is read into a local and then stored in characters, which also moves
+        /// the stream past it.
         /// </summary>
         public void binary_read(BinaryReader br)
         {
             RList<SaveFile_Character> a = new RList<SaveFile_Character>();
             br.Read(ref a);
+            this.characters = a;
             this.playtime_s = br.ReadString();
             // Any failure while reading infos leaves it null rather than failing the whole header.
             // Callers must handle a null infos.
