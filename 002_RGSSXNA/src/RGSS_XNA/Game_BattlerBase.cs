@@ -1188,10 +1188,10 @@ namespace RGSS_XNA
 		//--------------------------------------------------------------------------
 		internal virtual void sort_states()
 		{
-			// Ascending by priority. Callers that scan states in order see low priority first.
+			// Descending by priority. Callers that scan states in order see high priority first.
 			_states.Sort((int a, int b) =>
 			{
-				return Globals.data_states[a].priority.CompareTo(Globals.data_states[b].priority);
+				return Globals.data_states[b].priority.CompareTo(Globals.data_states[a].priority);
 			});
 		}
 
@@ -1679,7 +1679,7 @@ namespace RGSS_XNA
             Game_Popup.Popup_Flag flags = new Game_Popup.Popup_Flag("buff", icon_index);
             // Skips a popup equal to one already queued, so stacked buffs in one action show once.
             // Equality depends on Game_Popup.
-            if (popups.include_qm(new Game_Popup(value, rules, flags))) return;
+            if (popups != null && popups.include_qm(new Game_Popup(value, rules, flags))) return;
             create_popup(value, rules, flags);
         }
 
