@@ -43,7 +43,7 @@ namespace RGSS_XNA
         /// Only the opening of the light tag is matched; the full tag text is gathered by
         /// comment_block and read by parse_lfx.
         /// </summary>
-        private const string FFXLFX_Light_Rgxp    = "<lfx[ ]*[=]?";
+        private const string FFXLFX_Light_Rgxp    = "(<lfx[ ]*[=]?)";
         /// <summary>
         /// Group 1 captures the preset name, which light_cache uses as a key into FFXLFX.Presets.
         /// </summary>
@@ -628,7 +628,7 @@ namespace RGSS_XNA
                     // captured something is returned.
                     if(ret && match.Groups[1].Captures.Count > 0)
                         return match.Groups[1].Captures[0].Value;
-                    return (match.Groups[1].Captures.Count > 0);
+                    if (match.Groups[1].Captures.Count > 0) return true;
                 }
             }
             return false;
