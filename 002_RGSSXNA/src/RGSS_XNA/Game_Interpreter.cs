@@ -976,13 +976,13 @@ namespace RGSS_XNA
         public void command_202() {
             int x, y, map_id;
             if((int)@params[1] == 0) { // Direct designation
-                x = (int)@params[2];
-                y = (int)@params[3];
-                map_id = (int)@params[4];
+                map_id = (int)@params[2];
+                x = (int)@params[3];
+                y = (int)@params[4];
             } else { // designated by variable
-                x = Globals.game_variables[(int)@params[2]];
-                y = Globals.game_variables[(int)@params[3]];
-                map_id = Globals.game_variables[(int)@params[4]];
+                map_id = Globals.game_variables[(int)@params[2]];
+                x = Globals.game_variables[(int)@params[3]];
+                y = Globals.game_variables[(int)@params[4]];
             }
 
             var vehicle = Globals.game_map.vehicles[(int)@params[0]];
