@@ -638,7 +638,7 @@ public void make_encounter_count_overwritten(){//<- Only Overwritten to make ReW
                 turn_toward_character(@event);
             // started_events keeps an event that already started through a trigger check from
             // starting again on arrival.
-            if (!started_events.Contains(@event.id) && map != null && !in_airship)
+            if ((started_events == null || !started_events.Contains(@event.id)) && map != null && !in_airship)
             {
                 @event.start();
                 started_events = new RList<int>();
