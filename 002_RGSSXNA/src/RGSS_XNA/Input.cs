@@ -598,6 +598,10 @@ namespace RGSS_XNA
 
             foreach (FakeTouch fp in wpTouches)
             {
+                if (moving_dpad[0] && fp.location.State == TouchLocationState.Released && !DPadDests[0].Contains(fp.Position))
+                    moving_dpad[0] = false;
+                if (moving_dpad[1] && fp.location.State == TouchLocationState.Released && !DPadDests[1].Contains(fp.Position))
+                    moving_dpad[1] = false;
                               
                 // Touches landing in neither pad's square are ignored.
                 if (DPadDests[0].Contains(fp.Position))
