@@ -311,8 +311,8 @@ namespace RGSS_XNA
 
     /// <summary>
     /// Moves a single item whose sort key has changed into place with adjacent swaps, assuming the
-    /// rest of the list is already sorted. If the item is not in the list, i is -1 and only the
-    /// forward pass runs.
+    /// rest of the list is already sorted. If the item is not in the list, i is -1 and neither
+    /// pass runs.
     /// </summary>
     public void sort_sprites(Sprite_DrawItem changed_sprite)
     {
@@ -333,7 +333,7 @@ namespace RGSS_XNA
       }
       // After the item has moved backward, the forward check finds an item that is not greater, so
       // at most one direction actually moves it.
-      if (i < _batchItemList.Count - 1 && _batchItemList[i + 1] != null)
+      if (i >= 0 && i < _batchItemList.Count - 1 && _batchItemList[i + 1] != null)
       {
         compare = changed_sprite.CompareTo(_batchItemList[i + 1]);
         while (compare > 0)
