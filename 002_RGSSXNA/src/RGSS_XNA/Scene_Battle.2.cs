@@ -766,7 +766,7 @@ namespace RGSS_XNA
 				// whatever actions they already have.
 				if(battler.inputable) { ((Game_Actor) battler).make_auto_battle_actions(); }
 			});
-			Globals.game_temp.continous_autobattle = false;
+			Globals.game_temp.continous_autobattle = true;
 			if(Globals.game_temp.continous_autobattle) { disable_autobattle_window.show(); }
 			// Rows of auto-battling members are redrawn before the turn starts, so their new
 			// actions show.
