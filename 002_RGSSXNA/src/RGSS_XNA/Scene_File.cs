@@ -402,7 +402,7 @@ namespace RGSS_XNA
       
       // Adds the scroll offset so the pointer row maps to an absolute slot, e.g. oy 184 + y 50
       // with 92-pixel slots gives slot 2.
-      int my2 = oiy + my;
+      int my2 = oiy + my - savefile_viewport.y;
       int last_index = index;
       int i = my2 / savefile_height;
       
