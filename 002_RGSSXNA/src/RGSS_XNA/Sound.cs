@@ -325,9 +325,9 @@ namespace RGSS_XNA
 			}
 			// When a jingle that paused the music ends, the music resumes, or restarts if the
 			// player now holds another song.
-			if (meStoppingBGM && ME != null)
+			if (meStoppingBGM)
 			{
-				if (ME.State == SoundState.Stopped)
+				if (ME == null || ME.State == SoundState.Stopped)
 				{
 					if (BGM != null)
 					{
@@ -704,6 +704,7 @@ namespace RGSS_XNA
 		
 		public static void bgm_fade(int time)
 		{
+			BGMvolume = MediaPlayer.Volume;
 			BGMfadeoff = (float)time;
 			BGMtime = 0f;
 			BGMfading = true;
@@ -772,9 +773,9 @@ namespace RGSS_XNA
                 float newvol = MathHelper.Min(MathHelper.Max(value, 0.01f), 1f);
                 if (BGM != null)
                 {
-                    // Rescales the stored level only, not the player volume, so the change shows
-                    // at the next play request.
+                    // Rescales the stored level and applies it to the player volume.
                     BGM_Volume = BGM_Volume * newvol / _musicVolume;
+                    MediaPlayer.Volume = calc_exp(BGM_Volume);
                 }
                 _musicVolume = newvol;
             }
