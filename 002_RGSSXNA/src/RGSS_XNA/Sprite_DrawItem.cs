@@ -90,7 +90,8 @@ namespace RGSS_XNA
                     flash_hide = false;
                     // On the last tick the flash is forced fully transparent and the hide is
                     // lifted, whatever the fade reached.
-                    _flash_color.alpha = 0.0f;
+                    if (_flash_color != null)
+                        _flash_color.alpha = 0.0f;
                 }
                 refresh_color();
             }
