@@ -112,7 +112,7 @@ namespace RGSS_XNA
             if (cache != get_cache())
             {
                 set_char();
-                set_cache();
+                cache = get_cache();
                 if (cache == null) { fadeout(); }
                 // When light_cache is null, setup puts a blank data object in place of the cache.
                 this.setup(@char.light_cache);
