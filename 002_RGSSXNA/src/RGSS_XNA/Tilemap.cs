@@ -266,9 +266,9 @@ namespace RGSS_XNA {
 					InitializeGrid(ox, oy);
 				} else {
 					if (i == (lastI + 1 + sizeinMaxiTilesX) % sizeinMaxiTilesX) {
-						ShiftGridLeft(i, j);
+						ShiftGridLeft(i, lastJ);
 					} else if (i == (lastI - 1 + sizeinMaxiTilesX) % sizeinMaxiTilesX) {
-						ShiftGridRight(i, j);
+						ShiftGridRight(i, lastJ);
 					}
 
 					// lastI has to be updated before the vertical shift, because that shift
@@ -784,6 +784,9 @@ namespace RGSS_XNA {
 				}
 			}
 			
+			Graphics.Device.SetRenderTarget(null);
+			tileAtlas.Dispose();
+			
 			// Empty regions still get a placeholder, so the grid shifts never meet null.
 			return new Tile(null, reference.X, reference.Y, 0, bufferRect, Point.Zero, 0, true, viewport);
 		}
@@ -887,7 +890,7 @@ namespace RGSS_XNA {
 			new short[]{ 3, 4,15, 8},
 			new short[]{19,18, 7,14},
 			new short[]{ 3,18, 7,14},
-			new short[]{14, 4, 7,14},
+			new short[]{19, 4, 7,14},
 			new short[]{ 1, 2,13,14},
 			new short[]{19,18, 7, 8},
 			new short[]{ 3,18, 7, 8},
@@ -895,7 +898,7 @@ namespace RGSS_XNA {
 			new short[]{ 3, 4, 7, 8},
 			new short[]{17,18,13,14},
 			new short[]{17, 4,13,14},
-			new short[]{17,15,13, 8},
+			new short[]{17,18,13, 8},
 			new short[]{17, 4,13, 8},
 			new short[]{11,10,15,14},
 			new short[]{11,10,15, 8},
@@ -969,7 +972,7 @@ namespace RGSS_XNA {
 			new short[]{ 3, 4,15, 8},
 			new short[]{19,18, 7,14},
 			new short[]{ 3,18, 7,14},
-			new short[]{14, 4, 7,14},
+			new short[]{19, 4, 7,14},
 			new short[]{ 3, 4, 7,14},
 			new short[]{19,18, 7, 8},
 			new short[]{ 3,18, 7, 8},
@@ -977,7 +980,7 @@ namespace RGSS_XNA {
 			new short[]{ 3, 4, 7, 8},
 			new short[]{17,18,13,14},
 			new short[]{17, 4,13,14},
-			new short[]{17,15,13, 8},
+			new short[]{17,18,13, 8},
 			new short[]{17, 4,13, 8},
 			new short[]{11,10,15,14},
 			new short[]{11,10,15, 8},
