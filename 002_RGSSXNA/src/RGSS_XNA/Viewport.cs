@@ -160,8 +160,8 @@ namespace RGSS_XNA{
   /// </summary>
   public void flash(Color color, int duration) {
     if (color == null) color = new Color();
-    this.color = color;
-    flash_color_start = color;
+    this.color = color.Clone;
+    flash_color_start = color.Clone;
     flash_duration = flash_timer  = duration;
   }
   /// <summary>
