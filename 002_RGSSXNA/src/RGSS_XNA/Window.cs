@@ -113,6 +113,7 @@ namespace RGSS_XNA
     public virtual int width { 
       get { return rectangle.Width;}
       set { rectangle.Width = value;
+      back_changed = true;
       current_rectangle.Width = value;
       contents_source.Width = value - 2 * padding; } }
     /// <summary>
@@ -121,7 +122,9 @@ namespace RGSS_XNA
     public virtual int height{ get {return rectangle.Height;}
       set{
       rectangle.Height = value;
-      openness_changed(); }}
+      back_changed = true;
+      openness_changed();
+      update_visibility(); }}
     public override int z
     {
       get
@@ -177,6 +180,7 @@ namespace RGSS_XNA
       get { return _back_color.alpha; } 
       set { 
         _back_color.red = _back_color.green = _back_color.blue= _back_color.alpha = value;
+        back_changed = true;
       }
     }
     public virtual Color back_color { get {  
@@ -260,6 +264,10 @@ namespace RGSS_XNA
           if(viewport.empty) viewport.dispose();
         }
         IsDisposed = true;
+        if (backTex != null) backTex.Dispose();
+        backTex = null;
+        if (cursTex != null) cursTex.Dispose();
+        cursTex = null;
         if (contents != null)
         contents.dispose();
       }
@@ -292,6 +300,8 @@ namespace RGSS_XNA
     }
     protected void CreateBack()
     {
+      if (backTex != null) backTex.Dispose();
+      back_changed = false;
       backTex = new RenderTarget2D(Graphics.Device, width, height);
         Graphics.window_back(ref backTex, width, height,back_lines_source, back_border_source,(byte)back_opacity);
     }
@@ -312,7 +322,6 @@ namespace RGSS_XNA
           if (backTex == null || back_changed) {
             if (current_rectangle.Width != 0 && current_rectangle.Height != 0) {
               CreateBack();
-              back_changed = false;
             }
           }
         }
