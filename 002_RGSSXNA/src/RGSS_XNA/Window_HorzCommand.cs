@@ -44,9 +44,9 @@ namespace RGSS_XNA
 				if (value < 0) {
 					value = 0;
 				}
-				// The first visible column is clamped to 0..col_max-1.
-				if (value > this.col_max - 1) {
-					value = this.col_max - 1;
+				// The first visible column is clamped to 0..item_max-1.
+				if (value > this.item_max - 1) {
+					value = this.item_max - 1;
 				}
 				this.ox = value * (this.item_width + this.spacing);
 			}
