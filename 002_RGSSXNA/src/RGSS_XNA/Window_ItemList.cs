@@ -136,7 +136,7 @@ namespace RGSS_XNA
       }
       // Reached only for ":category" and ":category2"; the item must carry the upper-cased name of
       // the selected type entry.
-      return item.category.include_qm(_types_window.current_data.name.upcase());
+      return item != null && item.category.include_qm(_types_window.current_data.name.upcase());
     }
     #endregion 5.1
     #region 6.1
