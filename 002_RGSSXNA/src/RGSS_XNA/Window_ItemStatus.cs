@@ -21,11 +21,10 @@ namespace RGSS_XNA
     public override void update()
     {
       base.update();
-      // Items that are not usable, such as weapons and armor, reach here as null and show the
-      // empty layout.
-      update_item(item_window.item as RPG.UsableItem);
+      // Weapons and armor are taken as they are, so their stats can be shown.
+      update_item(item_window.item);
     }
-    internal void update_item(UsableItem item)
+    internal void update_item(BaseItem item)
     {
       // Redraws only when the highlighted item changes, not every frame.
       if (this.item == item) { return; }
