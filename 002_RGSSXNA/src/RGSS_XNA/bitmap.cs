@@ -210,7 +210,7 @@ namespace RGSS_XNA
                 case 2: this.draw_text((Rect)args[0], this.to_string(args[1]), 0); break;
                 case 3: this.draw_text((Rect)args[0], this.to_string(args[1]), (int)args[2]); break;
                 case 5: this.draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3],
-                            (string)args[4], 0); break;
+                            this.to_string(args[4]), 0); break;
                 case 6: this.draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3],
                             args[4].ToString(), (int)args[5]); break;
             }
