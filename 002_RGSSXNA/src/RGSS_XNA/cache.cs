@@ -100,7 +100,7 @@ namespace RGSS_XNA
         {
           // For reference types a fresh instance is created. For value types default(T1) is
           // already a usable value.
-          T1 obj = default(T1) != null ? Activator.CreateInstance<T1>() : default(T1);
+          T1 obj = default(T1) == null ? Activator.CreateInstance<T1>() : default(T1);
           GenericsPlus.IOExtensions.Read(reader, ref obj);
           return obj;
         }
