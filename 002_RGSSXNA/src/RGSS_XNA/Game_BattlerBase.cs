@@ -732,16 +732,15 @@ namespace RGSS_XNA
 			}
 		}
 
-		internal virtual RList<int> action_plus_set
+		internal virtual RList<float> action_plus_set
 		{
 			get
 			{
-				RList<int> result = new RList<int>();
-				// Each feature adds one entry holding its value truncated to int. Duplicates are
-				// kept, one per source.
+				RList<float> result = new RList<float>();
+				// Each feature adds one entry holding its rate. Duplicates are kept, one per source.
 				foreach (var fa in features(FEATURE_ACTION_PLUS))
 				{
-					result.Add((int)fa.value);
+					result.Add(fa.value);
 				}
 				return result;
 			}

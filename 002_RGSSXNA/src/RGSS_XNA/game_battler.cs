@@ -329,7 +329,7 @@ namespace RGSS_XNA
             get
             {
                 int times = 1;
-                foreach (int rate in action_plus_set)
+                foreach (float rate in action_plus_set)
                     times = GM.rand() < rate ? times + 1 : times;
                 return times;
             }
@@ -770,7 +770,7 @@ namespace RGSS_XNA
 
         internal virtual bool opposite(Game_Battler battler)
         {
-            return !object.ReferenceEquals(actor, battler.actor);
+            return (actor != null) != (battler.actor != null);
         }
 
         internal virtual void perform_map_damage_effect()
