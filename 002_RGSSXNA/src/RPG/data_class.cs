@@ -64,7 +64,7 @@ namespace RPG
 			float acc_b = exp_params[3];
 			// Divides by acc_b, so an acc_b of 0 gives an infinite or undefined value before the
 			// cast.
-			return (int)Math.Round(basis * Math.Pow((double)((float)level2 - 1f), (double)(0.9f + acc_a / 250f)) * (float)level2 * ((float)level2 + 1f) / (6.0 + Math.Pow((double)((float)level2), 0.04) / (double)acc_b) + ((float)level2 - 1f) * extra);
+			return (int)Math.Round(basis * Math.Pow((double)((float)level2 - 1f), (double)(0.9f + acc_a / 250f)) * (float)level2 * ((float)level2 + 1f) / (6.0 + Math.Pow((double)((float)level2), 2.0) / 50.0 / (double)acc_b) + ((float)level2 - 1f) * extra);
 		}
 	}
 	// Learning
