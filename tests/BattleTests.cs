@@ -68,6 +68,8 @@ namespace Tests
             Assert.Equal(gold + 45, game.On(() => Globals.game_party.gold));
             Assert.Equal(1, game.On(() => Globals.game_party.item_number(Globals.data_items[1])));
             Assert.Equal((2, 2), game.On(() => (Actor(0).level, Actor(1).level)));
+            // Level 3 takes 30 * 2^1.02 * 3 * 4 / (6 + 3^2 / 50 / 30) + 2 * 20 exp in all (exp_params 30, 20, 30, 30).
+            Assert.Equal(162, game.On(() => Actor(0).next_level_exp));
             Assert.True(game.On(() => Actor(1).skill_learn(Globals.data_skills[3])), "Mia learns Fire at level 2");
         }
 
@@ -158,6 +160,8 @@ namespace Tests
             game.PressUntil("B", () => Ready(Battle?.party_command_window));
             Choose(() => Battle.party_command_window, ":autobattle");
             game.WaitFor(() => BattleManager.in_turn);
+            // The party's Auto goes on for the turns after, until cancel is held.
+            Assert.True(game.On(() => Globals.game_temp.continous_autobattle && Actor(0).auto_battle));
             Assert.True(game.On(() => Actor(0).current_action?.item != null || Actor(1).current_action?.item != null));
         }
 
@@ -177,6 +181,9 @@ namespace Tests
                 // A normal attack takes the attacker's attack element (the sword's Physical); Fire its own.
                 Assert.Equal("ELEMENT_1", slime.element_popup_tag_qm(alex, attack));
                 Assert.Equal("ELEMENT_2", slime.element_popup_tag_qm(mia, fire));
+                // Allies are not opposites, so luck and counters apply only between the sides.
+                Assert.False(alex.opposite(mia));
+                Assert.True(alex.opposite(slime));
             });
         }
 
@@ -192,6 +199,9 @@ namespace Tests
                 RPG.Skill attack = Globals.data_skills[1];
                 alex.item_apply(alex, Globals.data_skills[2]);
                 Assert.True(alex.state(3) && alex.guard);
+                // States are kept highest priority first: Poison (50) before Guard (0).
+                alex.add_state(2);
+                Assert.Equal(2, alex.states[0].id);
                 float raw = attack.damage.eval(bat, alex, Globals.game_variables, typeof(Globals)) * alex.pdr;
                 alex.result.clear();
                 alex.make_damage_value(bat, attack);

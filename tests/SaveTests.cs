@@ -35,6 +35,9 @@ namespace Tests
             game.PressUntil("C", () => File.Exists(Path.Combine(SaveDir, "Save01.rvdata2c")));
             // The slot's header tells the gold (read again if a second touch saves once more meanwhile).
             game.WaitFor(() => DataManager.load_header(0)?.infos?.gold == 321, 5);
+            // and the party's characters, which the slot draws.
+            Assert.Equal(game.On(() => Globals.game_party.battle_members.Select(a => ((Game_Actor)a).character_name)),
+                game.On(() => DataManager.load_header(0).characters.Select(c => c.character_name)));
 
             game.On(() => { Globals.game_party.lose_gold(321); SceneManager.@goto(new Scene_Title()); });
             game.WaitFor(() => SceneManager.scene is Scene_Title);
