@@ -1,6 +1,6 @@
 namespace RGSS_XNA
 {
-  using MODOPT = GenericsPlus.AliasAttribute;
+  using GenericsPlus;
 
 
   /// <summary>
@@ -150,7 +150,7 @@ namespace RGSS_XNA
       command_window.activate();
     }
     
-    [MODOPT("scene_equip_start_ame", "start")]
+    [Alias("scene_equip_start_ame", "start")]
     internal override void start()
     {
       // Windows are built first; both relocate steps then run, but exactly one of them acts

@@ -5,9 +5,6 @@ using GenericsPlus;
 
 namespace RGSS_XNA
 {
-  using MODREQ = GenericsPlus.OverwriteAttribute;
-  using MODOPT = GenericsPlus.AliasAttribute;
-
   /// <summary>
   /// Save/load screen with two layouts: a scrolling stack of slot windows and a file list with an
   /// action menu.
@@ -232,7 +229,7 @@ namespace RGSS_XNA
     }
     #endregion
     #region other_falseeditions
-    [MODREQ]
+    [Overwrite]
     internal override void start()
     {
       // Replacement layout: file list plus action and status windows.
@@ -240,13 +237,13 @@ namespace RGSS_XNA
       create_all_windows();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void terminate()
     {
       base.terminate();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void update()
     {
       base.update();
@@ -261,7 +258,7 @@ namespace RGSS_XNA
       create_status_window();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void create_help_window()
     {
       help_window = new Window_Help();
@@ -321,7 +318,7 @@ namespace RGSS_XNA
         Sound.play_buzzer();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal virtual void on_load_success()
     {
       Sound.play_load();
@@ -346,7 +343,7 @@ namespace RGSS_XNA
       }
     }
     
-    [MODREQ]
+    [Overwrite]
     internal virtual void on_save_success()
     {
       Sound.play_save();
@@ -380,7 +377,7 @@ namespace RGSS_XNA
     /// Frame counter for mouse polling; null until the first mouse frame.
     /// </summary>
     private int? delay;
-    [MODOPT("pellatro_mouse_scene_file_update_cursor", "update_cursor")]
+    [Alias("pellatro_mouse_scene_file_update_cursor", "update_cursor")]
     internal void update_cursor()
     {
       pellatro_mouse_scene_file_update_cursor();

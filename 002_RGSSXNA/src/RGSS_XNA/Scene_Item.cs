@@ -2,8 +2,7 @@ using System;
 
 namespace RGSS_XNA
 {
-  using MODREQ = GenericsPlus.OverwriteAttribute;
-  using MODOPT = GenericsPlus.AliasAttribute;
+  using GenericsPlus;
 
   /// <summary>
   /// Item screen with category, type and status windows and custom category commands.
@@ -81,7 +80,7 @@ namespace RGSS_XNA
     #endregion
     #region other_falseeditions
     
-    [MODOPT("scene_item_start_aim", "start")]
+    [Alias("scene_item_start_aim", "start")]
     internal override void start()
     {
       // Chains the base start with its layout, then adds the extra windows, which must come after
@@ -92,7 +91,7 @@ namespace RGSS_XNA
       relocate_windows();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void return_scene()
     {
       // Clearing the saved cursor on a normal exit means the next visit starts fresh.
@@ -101,7 +100,7 @@ namespace RGSS_XNA
       base.return_scene();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal void create_category_window()
     {
       int y = help_window.height;
@@ -218,7 +217,7 @@ namespace RGSS_XNA
       types_window.x = Graphics.width;
     }
     
-    [MODOPT("scene_item_on_item_cancel_aim", "on_item_cancel")]
+    [Alias("scene_item_on_item_cancel_aim", "on_item_cancel")]
     internal void on_item_cancel()
     {
       // Types window off-screen means no type step is in use, so cancel goes back to categories;
@@ -238,7 +237,7 @@ namespace RGSS_XNA
     #endregion
     
     #region YEAMenu_Ace_Meth
-    [MODOPT("scene_item_start_ame", "start")]
+    [Alias("scene_item_start_ame", "start")]
     internal void scene_item_start_aim()
     {
       scene_item_start_ame();

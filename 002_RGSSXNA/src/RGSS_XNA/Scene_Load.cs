@@ -1,6 +1,6 @@
 namespace RGSS_XNA
 {
-  using MODREQ = GenericsPlus.OverwriteAttribute;
+  using GenericsPlus;
 
   /// <summary>
   /// Load screen: starts on the latest save and loads on confirm.
@@ -35,13 +35,13 @@ namespace RGSS_XNA
       SceneManager.@goto(new Scene_Map());
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void on_savefile_ok()
     {
       base.on_savefile_ok();
     }
     
-    [MODREQ]
+    [Overwrite]
     internal override void on_load_success()
     {
       base.on_load_success();
