@@ -111,7 +111,7 @@ namespace RGSS_XNA
             get { return this._gathering; }
         }
 
-		internal RList<Game_Follower> visible_folloers
+		internal RList<Game_Follower> visible_followers
 		{
 			get
 			{
@@ -129,7 +129,7 @@ namespace RGSS_XNA
 		internal bool moving
 		{
 			get { 
-				return this.visible_folloers.Any(
+				return this.visible_followers.Any(
 					delegate(Game_Follower follower)
 					{
 						return follower.moving;
@@ -141,7 +141,7 @@ namespace RGSS_XNA
 		internal bool is_gather
 		{
 			get {
-				return this.visible_folloers.All(
+				return this.visible_followers.All(
 					delegate(Game_Follower follower)
 					{
 						return follower.gather;
@@ -152,7 +152,7 @@ namespace RGSS_XNA
 
 		internal bool collide(int x, int y)
 		{
-			return this.visible_folloers.Any(
+			return this.visible_followers.Any(
 					delegate(Game_Follower follower)
 					{
 						return follower.pos(x, y);
