@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using RGSS_XNA;
 using Xunit;
+using static Tests.GameSession;
 
 namespace Tests
 {
@@ -100,11 +101,6 @@ namespace Tests
             Assert.False(game.On(() => Globals.game_troop.all_dead));
         }
 
-        Window_Selectable Private(string name)
-        {
-            return (Window_Selectable)typeof(Scene_Battle).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Battle);
-        }
-
         [Fact]
         public void Item_skill_and_guard_commands_target_and_act()
         {
@@ -121,19 +117,19 @@ namespace Tests
             Choose(() => Battle.party_command_window, ":fight");
             // Alex: Item, Potion, on Mia (Window_BattleActor, one step right).
             Choose(() => Battle.actor_command_window, ":item");
-            game.WaitFor(() => Ready(Private("item_window")));
+            game.WaitFor(() => Ready(Window<Window_Selectable>("item_window")));
             Press("C");
-            game.WaitFor(() => Private("actor_window").active);
+            game.WaitFor(() => Window<Window_Selectable>("actor_window").active);
             Press("RIGHT");
-            Assert.Equal(1, game.On(() => Private("actor_window").index));
+            Assert.Equal(1, game.On(() => Window<Window_Selectable>("actor_window").index));
             Press("C");
             // Mia: Magic, Heal, on Alex; then the turn starts.
             game.WaitFor(() => Ready(Battle.actor_command_window) && BattleManager.actor == Actor(1));
             Choose(() => Battle.actor_command_window, ":skill");
-            game.WaitFor(() => Ready(Private("skill_window")));
+            game.WaitFor(() => Ready(Window<Window_Selectable>("skill_window")));
             Press("C");
-            game.WaitFor(() => Private("actor_window").active);
-            Assert.Equal(0, game.On(() => Private("actor_window").index));
+            game.WaitFor(() => Window<Window_Selectable>("actor_window").active);
+            Assert.Equal(0, game.On(() => Window<Window_Selectable>("actor_window").index));
             Press("C");
             game.WaitFor(() => BattleManager.in_turn);
             game.WaitFor(() => Ready(Battle?.party_command_window), 60);
