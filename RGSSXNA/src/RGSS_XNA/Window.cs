@@ -264,10 +264,7 @@ namespace RGSS_XNA
           if(viewport.empty) viewport.dispose();
         }
         IsDisposed = true;
-        if (backTex != null) backTex.Dispose();
-        backTex = null;
-        if (cursTex != null) cursTex.Dispose();
-        cursTex = null;
+        resume();   // releases the back and cursor render targets
         if (contents != null)
         contents.dispose();
       }
