@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -30,12 +31,12 @@ namespace GenericsPlus
         }
 
         /// <summary>
-        /// Keyed by thread. yield() and
+        /// Keyed by thread, and shared by fibers started from any thread. yield() and
         /// terminate() find their pair through Thread.CurrentThread.
         /// </summary>
-        private static Dictionary<Thread, AutoResetEvent> master_event_dic = new Dictionary<Thread, AutoResetEvent>();
-        private static Dictionary<Thread, AutoResetEvent> slave_event_dic = new Dictionary<Thread, AutoResetEvent>();
-        private static AutoResetEvent start_event = new AutoResetEvent(false);
+        private static ConcurrentDictionary<Thread, AutoResetEvent> master_event_dic = new ConcurrentDictionary<Thread, AutoResetEvent>();
+        private static ConcurrentDictionary<Thread, AutoResetEvent> slave_event_dic = new ConcurrentDictionary<Thread, AutoResetEvent>();
+        private AutoResetEvent start_event = new AutoResetEvent(false);
         private Thread t;
         private AutoResetEvent master_event, slave_event;
 
@@ -71,8 +72,8 @@ namespace GenericsPlus
         {
             // The thread ends here, so its pair leaves the dictionaries; then switch back to master
             var master = master_event_dic[Thread.CurrentThread];
-            master_event_dic.Remove(Thread.CurrentThread);
-            slave_event_dic.Remove(Thread.CurrentThread);
+            master_event_dic.TryRemove(Thread.CurrentThread, out _);
+            slave_event_dic.TryRemove(Thread.CurrentThread, out _);
             master.Set();
         }
         /// <summary>
@@ -87,10 +88,11 @@ namespace GenericsPlus
             slave_event_dic[Thread.CurrentThread].WaitOne();
         }
         /// <summary>
-        /// Blocks the caller until the fiber yields or finishes.
+        /// Blocks the caller until the fiber yields or finishes. Once it has finished, it returns at once.
         /// </summary>
         public void resume()
         {
+            if (!master_event_dic.ContainsKey(t)) return; // terminate() has removed the pair
             if (HasFlag(t.ThreadState, ThreadState.Unstarted))
                 t.Start();
             else
