@@ -40,6 +40,21 @@ namespace Tests
             Assert.Equal(new[] { "a", "b" }, list.ToArray());
             Assert.Null(new RList<string>().pop());
         }
+
+        [Fact]
+        public void Compact_rotate_unshift_and_index_keep_every_element()
+        {
+            var list = new RList<string> { null, "a", null, "b" };
+            list.Compact();
+            Assert.Equal(new[] { "a", "b", null, null }, list.ToArray());
+            Assert.Equal(1, list.index("b"));
+            var ints = new RList<int> { 1, 2, 3 };
+            Assert.Equal(3, ints.rotate(false));
+            Assert.Equal(new[] { 3, 1, 2 }, ints.ToArray());
+            var empty = new RList<int>(0);
+            empty.unshift(5);
+            Assert.Equal(new[] { 5 }, empty.ToArray());
+        }
     }
 
     public class BinaryTests
@@ -124,6 +139,9 @@ namespace Tests
             Assert.Equal(new[] { "a" }, steps);
             fiber.resume();
             Assert.Equal(new[] { "a", "b" }, steps);
+            var late = new Thread(fiber.resume) { IsBackground = true };
+            late.Start();
+            Assert.True(late.Join(2000), "a finished fiber's resume returns");
         }
 
         [Fact]

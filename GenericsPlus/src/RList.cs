@@ -79,9 +79,9 @@ namespace GenericsPlus
 
         public T rotate(bool front_to_back)
         {
-            T tmp = this[0];
-            this.RemoveAt(0);
-            this.Add(tmp);
+            T tmp = front_to_back ? this[0] : this[-1];
+            this.RemoveAt(front_to_back ? 0 : Count - 1);
+            if (front_to_back) this.Add(tmp); else this.Insert(0, tmp);
             return tmp;
         }
 
@@ -193,7 +193,7 @@ namespace GenericsPlus
 
         public int FindIndex(T item)
         {
-            for (int i = 0; i < this.Count; i++) if (this[i].Equals(item)) return i;
+            for (int i = 0; i < this.Count; i++) if (Equals(this[i], item)) return i;
             return -1;
         }
 
@@ -228,11 +228,11 @@ namespace GenericsPlus
 
         /// <summary>
         /// Once Count reaches Capacity, the last element is dropped before the insert, so the list
-        /// does not grow past its current capacity.
+        /// does not grow past its current capacity. An empty list has nothing to drop.
         /// </summary>
         public void unshift(T data)
         {
-            if (this.Capacity == Count)
+            if (Count > 0 && this.Capacity == Count)
                 this.RemoveAt(Count - 1);
             this.Insert(0, data);
         }
@@ -316,7 +316,8 @@ namespace GenericsPlus
                         {
                             if (this[u] != null)
                             {
-                                this[i] = this[u + 1];
+                                this[i] = this[u];
+                                this[u] = default(T);
                                 break;
                             }
                         }
