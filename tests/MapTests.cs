@@ -136,5 +136,22 @@ namespace Tests
             game.WaitFor(() => Globals.game_player.encounter_count > 0);    // the check ran and counts anew
             Assert.IsType<Scene_Map>(game.On(() => SceneManager.scene));
         }
+
+        [Fact]
+        public void A_region_whose_note_has_only_a_face_event_queues_just_that_event()
+        {
+            ToField(20, 9);
+            var queued = game.On(() =>
+            {
+                Globals.game_map.map.note = "regevt: 1 face 7";
+                Globals.game_map.setup_region_events();
+                Globals.game_map.check_region_event(20, 9, 4);    // on region 1, facing region 1
+                var req = (GenericsPlus.RList<int>)typeof(Game_Map).GetField("req", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Globals.game_map);
+                var ids = req.ToArray();
+                req.Clear();
+                return ids;
+            });
+            Assert.Equal(new[] { 7 }, queued);
+        }
     }
 }

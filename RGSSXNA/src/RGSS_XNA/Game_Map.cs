@@ -893,17 +893,17 @@ internal void setup_region_events() {
 
 /// <summary>
 /// Queues the "on" event for the current region and the "face" event for the tile ahead in
-/// direction dir.
+/// direction dir, each only where the region's note defines it.
 /// </summary>
 internal void check_region_event(int x, int y, int dir) {
 	int regid=region_id(x,y);
 	int face_regid=region_id(x_with_direction(x,dir),y_with_direction(y,dir));
-	if(reg_evt[regid] != null) {
+	if(reg_evt[regid] != null && reg_evt[regid].ContainsKey("on")) {
 		int evtid=reg_evt[regid]["on"];
 		req.push(reg_evt[regid]["on"]);
 	}
 	
-	if(reg_evt[face_regid]!=null) {
+	if(reg_evt[face_regid]!=null && reg_evt[face_regid].ContainsKey("face")) {
 		int face_evtid=reg_evt[face_regid]["face"];
 		req.push(reg_evt[face_regid]["face"]);
 	}
