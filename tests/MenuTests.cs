@@ -169,6 +169,51 @@ namespace Tests
         bool Active0(string name) => game.On(() => Active(name));
 
         [Fact]
+        public void The_item_menu_rebuilt_when_the_app_comes_back_keeps_its_category_cursor()
+        {
+            OpenMenu(":item");
+            Wait(() => SceneManager.scene is Scene_Item && Active("category_window"));
+            var before = game.On(() => Window<Window_Command>("category_window"));
+            game.On(() => SceneManager.resume());   // what RpgmGame.WakeUp does when the app is back
+            Wait(() => Window<Window_Command>("category_window") != before && Active("category_window"));
+            Assert.Equal((0, 0), game.On(() => (Window<Window_Command>("category_window").index, Window<Window_Command>("category_window").oy)));
+        }
+
+        [Fact]
+        public void The_menu_background_and_bitmaps_keep_what_is_drawn_and_leave_the_screen_target_alone()
+        {
+            OpenMenu();
+            game.On(() =>
+            {
+                // The menu's background is a snapshot, blurred; each snapshot keeps a buffer of its own.
+                int targets = Graphics.Device.GetRenderTargets().Length;
+                var snaps = Enumerable.Range(0, 10).Select(i => Graphics.snap_to_bitmap()).ToList();
+                Assert.Equal(10, snaps.Select(b => (Microsoft.Xna.Framework.Graphics.Texture2D)b).Distinct().Count());
+                snaps[0].blur();
+                Assert.Equal(targets, Graphics.Device.GetRenderTargets().Length);
+                // A bitmap over a plain texture keeps what is drawn on it.
+                var plain = new Microsoft.Xna.Framework.Graphics.Texture2D(Graphics.Device, 4, 4);
+                plain.SetData(Enumerable.Repeat(Microsoft.Xna.Framework.Color.Black, 16).ToArray());
+                var bitmap = new Bitmap(plain);
+                bitmap.fill_rect(0, 0, 4, 4, new Color(255, 255, 255));
+                var pixels = new Microsoft.Xna.Framework.Color[16];
+                ((Microsoft.Xna.Framework.Graphics.Texture2D)bitmap).GetData(pixels);
+                Assert.Equal(255, pixels[5].R);
+                // A resize keeps the sprites and windows on the screen.
+                var all = typeof(Graphics).GetField("allSprites", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+                int count = ((System.Collections.ICollection)all.GetValue(null)).Count;
+                Graphics.resize_screen(YEA.CORE.RESIZE_WIDTH, YEA.CORE.RESIZE_HEIGHT, true);
+                Assert.Equal(count, ((System.Collections.ICollection)all.GetValue(null)).Count);
+            });
+            // A half-transparent colour's clone goes back to full strength as the colour does.
+            var half = new Color();
+            half.set(255, 0, 0, 128);
+            var clone = half.Clone;
+            clone.alpha = 255;
+            Assert.Equal(255, clone.red);
+        }
+
+        [Fact]
         public void A_potion_on_an_actor_at_full_HP_is_refused_and_kept()
         {
             OpenItemList(":item");

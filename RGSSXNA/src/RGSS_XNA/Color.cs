@@ -301,10 +301,9 @@ namespace RGSS_XNA
         {
             get
             {
-                // The premultiplied channels are passed to a constructor that does not multiply
-                // again. The clone's original colour is therefore the premultiplied one, and a
-                // later alpha change on the clone scales from it.
-                return new Color(red, green, blue, alpha);
+                // Both the premultiplied and the original colour are copied, so a later alpha
+                // change on the clone scales from the same original as the source.
+                return (Color)MemberwiseClone();
             }
         }
 

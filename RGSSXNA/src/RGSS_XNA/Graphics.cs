@@ -99,9 +99,9 @@ namespace RGSS_XNA
                 bufferTransformMatrix_Inverted = Matrix.Invert(bufferTransformMatrix);
                 //16:9 d res is really 1.77..., so screen_offset and scift_factor may have a rounding error within 1 pixel.
                 Graphics._screen_offset = new Vector2(d_res_x - res_x, d_res_y - res_y) / 2;
-                // The sprite list is replaced, so any item registered before a real resize is no
-                // longer tracked or drawn.
-                allSprites = new GenericsPlus.RList<SortableGraphicItem>();
+                // The sprite list is made once and kept, so items registered before a resize are
+                // still drawn.
+                if (allSprites == null) allSprites = new GenericsPlus.RList<SortableGraphicItem>();
             }
         }
 
@@ -172,12 +172,11 @@ namespace RGSS_XNA
         {
             Threading.BlockOnUIThread(() =>
                 {
-                    free_buffer(last_snapped_screen);
                     Graphics.last_snapped_screen = Graphics.get_buffer();
                     prescalingBuffer.CopyTo(last_snapped_screen);
                 });
-            // The returned Bitmap wraps the pooled buffer. The next snap frees that buffer back to
-            // the pool and takes a new one.
+            // The returned Bitmap keeps the buffer as its own: it is not freed back to the pool, so
+            // a later snap takes another one.
             return new Bitmap(last_snapped_screen);
         }
 
@@ -417,11 +416,11 @@ namespace RGSS_XNA
             Graphics.v_gradient.SetData<XnaColor>(grad);
         }
 
-        public static void gradient_fill_rect(Texture2D tex, Rect rect, Color gc1, Color gc2, bool vertical)
+        public static Texture2D gradient_fill_rect(Texture2D tex, Rect rect, Color gc1, Color gc2, bool vertical)
         {
             Threading.BlockOnUIThread(() =>
             {
-                prepare_draw_over(tex);
+                prepare_draw_over(ref tex);
                 Texture2D overlay_source;
                 if (vertical)
                     overlay_source = new Texture2D(Graphics.Device, 1, 128);
@@ -434,16 +433,18 @@ namespace RGSS_XNA
                 Graphics.SpriteBatch.Draw(overlay_source, rect, null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.510f);
                 end_draw_over();
             });
+            return tex;
         }
 
-        public static void fill_rect(Texture2D tex, Rect rect, Color gc1, float layer)
+        public static Texture2D fill_rect(Texture2D tex, Rect rect, Color gc1, float layer)
         {
             Threading.BlockOnUIThread(() =>
                 {
-                    prepare_draw_over(tex);
+                    prepare_draw_over(ref tex);
                     Graphics.SpriteBatch.Draw(mono, rect, null, gc1, 0, Vector2.Zero, SpriteEffects.None, layer);
                     end_draw_over();
                 });
+            return tex;
         }
 
         public static Texture2D tint(Texture2D original, Rectangle source, Tone Tone)
@@ -532,15 +533,15 @@ namespace RGSS_XNA
             Graphics.SpriteBatch.End();
         }
 
-        private static void prepare_draw_over(Texture2D tex)
+        private static void prepare_draw_over(ref Texture2D tex)
         {
             Texture2D ov = null;
             // A plain texture cannot be drawn into. It is copied into a new render target of the
-            // same size, and the following draws go onto that copy.
+            // same size, which replaces tex, so the following draws and the caller keep that copy.
             if (!(tex is RenderTarget2D))
             {
                 ov = tex;
-                tex = new RenderTarget2D(Device, tex.Width, tex.Height);
+                tex = new RenderTarget2D(Device, tex.Width, tex.Height, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
             }
             Graphics.SetRenderTarget(tex as RenderTarget2D);
             // The sprite batch is left open. Each prepare_draw_over must be paired with
@@ -558,25 +559,26 @@ namespace RGSS_XNA
             restoreRenderTarget();
         }
 
-        public static void blt(Texture2D tex, int x, int y, Bitmap bitmap, Rect rect, byte alpha)
+        public static Texture2D blt(Texture2D tex, int x, int y, Bitmap bitmap, Rect rect, byte alpha)
         {
             // Nothing is drawn when the bitmap has no texture.
             if(bitmap.has_texture)
             Threading.BlockOnUIThread(() =>
             {
-                prepare_draw_over(tex);
+                prepare_draw_over(ref tex);
                 Graphics.SpriteBatch.Draw(bitmap, new Vector2(x, y), rect, Color.PreMultipliedWhite(alpha));
                 end_draw_over();
             });
+            return tex;
         }
 
-        public static void DrawText(Texture2D tex, Font font, String p, Vector2 text_pos, Vector2 scale)
+        public static Texture2D DrawText(Texture2D tex, Font font, String p, Vector2 text_pos, Vector2 scale)
         {
             Threading.BlockOnUIThread(() =>
             {
                 XnaColor drawing_color = Color.Black;
                 drawing_color.A = (byte)font.color.alpha;
-                prepare_draw_over(tex);
+                prepare_draw_over(ref tex);
                 // The outline is the text drawn four times, shifted one pixel right, down, left
                 // and up, in the outline colour.
                 if (font.outline)
@@ -597,6 +599,7 @@ namespace RGSS_XNA
                 Graphics.SpriteBatch.DrawString(font.spriteFont, p, text_pos, font.color, 0, Vector2.Zero, font.render_scale * scale, SpriteEffects.None, 0.6f);
                 end_draw_over();
             });
+            return tex;
         }
 
         public static void DrawText(string p, Vector2 text_pos)
@@ -697,7 +700,7 @@ namespace RGSS_XNA
         public static Texture2D blur(Texture2D texture2D, int amount)
         {
             RenderTarget2D rt32 = new RenderTarget2D(Graphics.Device, texture2D.Width, texture2D.Height);
-            Graphics.SetRenderTarget(rt32);
+            ClearAndSetRenderTarget(rt32, XnaColor.Transparent);
             {
                 // Four copies are drawn, offset diagonally by amount, each at half alpha with
                 // colour halved. Blending them gives a soft spread.
@@ -709,6 +712,7 @@ namespace RGSS_XNA
                 Graphics.SpriteBatch.Draw(texture2D, new Vector2(amount, amount), sub_c);
                 Graphics.SpriteBatch.End();
             }
+            restoreRenderTarget();
             return rt32;
         }
 

@@ -115,9 +115,9 @@ namespace RGSS_XNA
         category_window.select(Globals.game_temp.scene_item_index.Value);
         category_window.oy = Globals.game_temp.scene_item_oy.Value;
       }
-      // -1 marks the position as consumed until something stores a new one.
-      Globals.game_temp.scene_item_index = -1;
-      Globals.game_temp.scene_item_oy    = -1;
+      // null marks the position as consumed until something stores a new one.
+      Globals.game_temp.scene_item_index = null;
+      Globals.game_temp.scene_item_oy    = null;
       category_window.set_handler(":ok", on_category_ok);
       category_window.set_handler(":cancel", return_scene);
       category_window.set_handler(":item", open_types);

@@ -168,13 +168,13 @@ namespace RGSS_XNA
                 vec.X = (int)vec.X * padding;
                 vec.X += x;
                 vec.Y += y;
-                Graphics.DrawText(tex, font, text, vec, Vector2.One);
+                tex = Graphics.DrawText(tex, font, text, vec, Vector2.One);
             }
             else
             {
                 // Example: width 80 and text 100 give a horizontal scale of 0.8.
                 Vector2 stretch = new Vector2(width/text_rect.X, 1);
-                Graphics.DrawText(tex, font, text, new Vector2(x, y), stretch);
+                tex = Graphics.DrawText(tex, font, text, new Vector2(x, y), stretch);
             }
         }
 
@@ -190,12 +190,12 @@ namespace RGSS_XNA
                 vec = Extensions.Floor(vec);
                 vec.X = (int)vec.X * padding;
                 vec = rect.Pos + vec;
-                Graphics.DrawText(tex, font, text, vec, Vector2.One);
+                tex = Graphics.DrawText(tex, font, text, vec, Vector2.One);
             }
             else
             {
                 Vector2 stretch = new Vector2(rect.width / text_rect.X, 1);
-                Graphics.DrawText(tex, font, text, rect.Pos, stretch);
+                tex = Graphics.DrawText(tex, font, text, rect.Pos, stretch);
             }
         }
 
@@ -257,7 +257,7 @@ namespace RGSS_XNA
         /// </summary>
         public void gradient_fill_rect(Rect rect, Color color1, Color color2, bool vertical)
         {
-            Graphics.gradient_fill_rect(this.tex, rect, color1, color2, vertical);
+            this.tex = Graphics.gradient_fill_rect(this.tex, rect, color1, color2, vertical);
         }
 
         public void gradient_fill_rect(Rect rect, Color color1, Color color2)
@@ -267,7 +267,7 @@ namespace RGSS_XNA
 
         public void fill_rect(Rect rect, Color color1)
         {
-            Graphics.fill_rect(tex, rect, color1, 0.5f);
+            tex = Graphics.fill_rect(tex, rect, color1, 0.5f);
         }
 
         public void gradient_fill_rect(int x, int y, int width, int height, Color color1, Color color2)
@@ -284,12 +284,12 @@ namespace RGSS_XNA
 
         public void blt(int x, int y, Bitmap bitmap, Rect rect, byte alpha)
         {
-            Graphics.blt(tex, x, y, bitmap, rect, alpha);
+            tex = Graphics.blt(tex, x, y, bitmap, rect, alpha);
         }
 
         public void blt(int x, int y, Bitmap bitmap, Rect rect)
         {
-            Graphics.blt(tex, x, y, bitmap, rect, 255);
+            tex = Graphics.blt(tex, x, y, bitmap, rect, 255);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace RPG
     public int face_index;                          // Face graphic number
     public RList<int> equips;                       // initial equipment
     /// <summary>
-    /// The five-slot list is replaced at once, so a new Actor starts with no equipment entries.
+    /// A new Actor starts with five empty equipment slots.
     /// </summary>
     public Actor()
     {
@@ -27,8 +27,6 @@ namespace RPG
       character_name = "";
       face_name = "";
       equips = new RList<int>() { 0, 0, 0, 0, 0 };
-      // Leaves equips empty; binary_write then records a count of zero.
-      equips = new RList<int>();
     }
     public Actor(BinaryReader br)
     {
