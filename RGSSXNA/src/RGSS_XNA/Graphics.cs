@@ -15,7 +15,7 @@ namespace RGSS_XNA
 {
     public static class Graphics 
 	{
-        private static GenericsPlus.RList<SortableGraphicItem> allSprites = null;
+        private static GenericsPlus.RList<SortableGraphicItem> allSprites = new GenericsPlus.RList<SortableGraphicItem>();
 
         public static GraphicsDevice Device = null;
         public static GraphicsDeviceManager Manager = null;
@@ -99,9 +99,6 @@ namespace RGSS_XNA
                 bufferTransformMatrix_Inverted = Matrix.Invert(bufferTransformMatrix);
                 //16:9 d res is really 1.77..., so screen_offset and scift_factor may have a rounding error within 1 pixel.
                 Graphics._screen_offset = new Vector2(d_res_x - res_x, d_res_y - res_y) / 2;
-                // The sprite list is made once and kept, so items registered before a resize are
-                // still drawn.
-                if (allSprites == null) allSprites = new GenericsPlus.RList<SortableGraphicItem>();
             }
         }
 
